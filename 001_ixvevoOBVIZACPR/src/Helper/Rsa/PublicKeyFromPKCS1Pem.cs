@@ -1,0 +1,44 @@
+using System;
+using System.Security.Cryptography;
+using ixvevo.OBVIZA.CPR.Logging;
+
+namespace ixvevo.OBVIZA.CPR.Helper.Rsa
+{
+    /// <summary>
+    /// Unlike the other readers, this one never returns null: the 256-byte buffer comes back
+    /// whether or not it was filled.
+    /// </summary>
+    sealed class PublicKeyFromPKCS1Pem : IRsaKey
+    {
+        public const string keyHeader = "-----BEGIN RSA PUBLIC KEY-----";
+        public const string keyFooter = "-----END RSA PUBLIC KEY-----";
+        private readonly string content;
+
+        public PublicKeyFromPKCS1Pem(string content)
+        {
+            this.content = content;
+        }
+
+        public byte[] modulus()
+        {
+            byte[] mod = new byte[256];
+            int keyHeaderIndex = content.IndexOf(keyHeader, StringComparison.Ordinal);
+            int keyFooterIndex = content.IndexOf(keyFooter, StringComparison.Ordinal);
+            try
+            {
+                if (-1 != keyHeaderIndex && -1 != keyFooterIndex && keyHeaderIndex < keyFooterIndex)
+                {
+                    string key = content.Substring(keyHeaderIndex + keyHeader.Length, keyFooterIndex - keyHeaderIndex - keyHeader.Length).Trim();
+                    // Assumes a 2048-bit modulus at a fixed offset of 9. Decoded data shorter than
+                    // 265 bytes (9 + 256) makes BlockCopy throw, which is then logged.
+                    System.Buffer.BlockCopy(Convert.FromBase64String(key), 9, mod, 0, mod.Length);
+                }
+            }
+            catch (Exception e)
+            {
+                HpLogger.Log.Exception(e, "Unable to interpret the PEM content.");
+            }
+            return mod;
+        }
+    }
+}

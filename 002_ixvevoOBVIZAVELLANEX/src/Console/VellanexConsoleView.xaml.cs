@@ -1,0 +1,51 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace ixvevo.OBVIZA.VELLANEX.Console
+{
+    /// <summary>
+    /// Interaction logic for VellanexConsoleView.xaml
+    /// </summary>
+    public partial class VellanexConsoleView : UserControl
+    {
+        public VellanexConsoleView()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// Allows user to use only numbers to input in text boxes.
+        /// </summary>
+        private void NumbersOnly_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        {
+            // Get the last char they input, then check it is digit or not
+            if (!char.IsDigit(e.Text, e.Text.Length - 1))
+            {
+                // Marking the event handled cancels the input, so the text box never receives a
+                // character that is not a digit. Only the last character of the composed text is
+                // checked.
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// Runs on every size change of the view, so the spacer follows the window width.
+        /// </summary>
+        private void VellanexConsoleView_OnSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            // resize empty panel to fill the space left beside the buttons
+            double differentValue = WrapPanelForButtons.ActualWidth - CancelButton.ActualWidth - SubmitButton.ActualWidth - DefaultButton.ActualWidth
+                                    - 20;
+            // start expend empty panel width to differentValue
+            if (differentValue > 10)
+            {
+                // The spacer is only resized when more than 10 units remain; otherwise it keeps
+                // its last width. Example: a 400-wide panel with three 100-wide buttons gives
+                // 400-300-20 = 80.
+                EmptyPanel.Width = differentValue;
+            }
+        }
+    }
+}
