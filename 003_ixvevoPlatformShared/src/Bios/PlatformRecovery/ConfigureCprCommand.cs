@@ -1,5 +1,4 @@
 using System;
-using ixvevo.Platform.Shared.Common;
 using ixvevo.Platform.Shared.Helper;
 using ixvevo.Platform.Shared.Logging;
 

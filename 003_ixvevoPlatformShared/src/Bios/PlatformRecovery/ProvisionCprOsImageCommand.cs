@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using ixvevo.Platform.Shared.Common;
 using ixvevo.Platform.Shared.Helper;
 using ixvevo.Platform.Shared.Logging;
 

@@ -6,8 +6,9 @@ namespace ixvevo.Platform.Shared.Bios.PlatformRecovery
     public enum RecoveryEnvironmentConfigurationFlags : uint
     {
         /// <summary>
-        /// Only bit 0 is defined; all other bits are left clear.
+        /// Only bits 0 and 1 are defined; all other bits are left clear.
         /// </summary>
-        IncludeDrDvd = 0x00000001
+        IncludeDrDvd = 0x00000001,
+        EnableRecoveryEnvironmentReporting = 0x00000002
     }
 }
