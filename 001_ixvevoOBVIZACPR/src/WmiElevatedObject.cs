@@ -54,7 +54,7 @@ namespace ixvevo.OBVIZA.CPR
             var p21State = new P21State();
 
             ret = SystemInterface.GetP21State(out p21State);
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
                 HpLogger.Log.Verbose($"Get P21 State: {ret} | Value={p21State.ProvisionState}");
             else
                 HpLogger.Log.Error($"Get P21 State: {ret}");
@@ -72,7 +72,7 @@ namespace ixvevo.OBVIZA.CPR
             HpLogger.Log.Information("Provision P21");
 
             var ret = SystemInterface.ProvisionKekCertificate(keyAuth, password);
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
                 HpLogger.Log.Verbose($"Provision P21 - Kek Certificate: {ret}");
             else
             {
@@ -81,7 +81,7 @@ namespace ixvevo.OBVIZA.CPR
             }
 
             ret = SystemInterface.UpdateSignKey(keyAuth);
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
                 HpLogger.Log.Verbose($"Provision P21 - Sign Key: {ret}");
             else
                 HpLogger.Log.Error($"Provision P21 - Sign Key: {ret}");
@@ -94,7 +94,7 @@ namespace ixvevo.OBVIZA.CPR
             HpLogger.Log.Information("Get CPR State");
 
             var ret = SystemInterface.GetBiosCprState(out cprState);
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
                 HpLogger.Log.Verbose($"Get CPR State: {ret}");
             else
                 HpLogger.Log.Error($"Get CPR State: {ret}");
@@ -115,10 +115,10 @@ namespace ixvevo.OBVIZA.CPR
             BiosCprState cprState;
 
             ret = GetCprState(out cprState);
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
             {
                 ret = SystemInterface.GetCprActivated(out isActivated);
-                if (ret == SystemReturnCode.ModuleReturnSucceede)
+                if (ret == SystemReturnCode.Success)
                     HpLogger.Log.Verbose($"Get CPR Activated: {ret} | IsActivated: {isActivated}");
                 else
                     HpLogger.Log.Error($"Get CPR Activated: {ret}");
@@ -138,7 +138,7 @@ namespace ixvevo.OBVIZA.CPR
             var ret = false;
             BiosCprState cprState;
 
-            if (GetCprState(out cprState) == SystemReturnCode.ModuleReturnSucceede)
+            if (GetCprState(out cprState) == SystemReturnCode.Success)
             {
                 ret = cprState.Flags.HasFlag(CprProvisioningFlags.RestoreImageIsProvisioned);
             }
@@ -153,9 +153,9 @@ namespace ixvevo.OBVIZA.CPR
             var ret = false;
             BiosCprState cprState;
 
-            if (GetCprState(out cprState) == SystemReturnCode.ModuleReturnSucceede)
+            if (GetCprState(out cprState) == SystemReturnCode.Success)
             {
-                ret = cprState.RecoveryEnvironmentConfigFlags.HasFlag(RecoveryEnvironmentConfigurationFlags.IncludeDrivers);
+                ret = cprState.RecoveryEnvironmentConfigFlags.HasFlag(RecoveryEnvironmentConfigurationFlags.IncludeDrDvd);
             }
             HpLogger.Log.Verbose($"Get CPR State - Include Drivers: {ret}");
             return ret;
@@ -168,7 +168,7 @@ namespace ixvevo.OBVIZA.CPR
             var ret = false;
             BiosCprState cprState;
 
-            if (GetCprState(out cprState) == SystemReturnCode.ModuleReturnSucceede)
+            if (GetCprState(out cprState) == SystemReturnCode.Success)
             {
                 ret = cprState.BiosConfigFlags.HasFlag(BiosConfigurationFlags.EnableBiosSecureErase);
             }
@@ -213,16 +213,16 @@ namespace ixvevo.OBVIZA.CPR
             {
                 if (includeDrivers.Value)
                 {
-                    recoveryEnvironmentConfigFlags = recoveryEnvironmentConfigFlags | RecoveryEnvironmentConfigurationFlags.IncludeDrivers;
+                    recoveryEnvironmentConfigFlags = recoveryEnvironmentConfigFlags | RecoveryEnvironmentConfigurationFlags.IncludeDrDvd;
                 }
                 else
                 {
-                    recoveryEnvironmentConfigFlags = recoveryEnvironmentConfigFlags & ~RecoveryEnvironmentConfigurationFlags.IncludeDrivers;
+                    recoveryEnvironmentConfigFlags = recoveryEnvironmentConfigFlags & ~RecoveryEnvironmentConfigurationFlags.IncludeDrDvd;
                 }
             }
 
             var ret = SystemInterface.ConfigureCpr(keyAuth, biosConfigFlags, recoveryEnvironmentConfigFlags);
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
                 HpLogger.Log.Verbose($"Activate CPR: {ret}");
             else
                 HpLogger.Log.Error($"Activate CPR: {ret}");
@@ -252,7 +252,7 @@ namespace ixvevo.OBVIZA.CPR
             BiosCprState cprState;
 
             ret = GetCprState(out cprState);
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
             {
                 var biosConfigFlags = BiosConfiguration.Disable(cprState.BiosConfigFlags, BiosConfigurationFlags.EnableCpr);
                 if (enableSecureErase != null)
@@ -272,18 +272,18 @@ namespace ixvevo.OBVIZA.CPR
                 {
                     if (includeDrivers.Value)
                     {
-                        recoveryEnvironmentConfigFlags = recoveryEnvironmentConfigFlags | RecoveryEnvironmentConfigurationFlags.IncludeDrivers;
+                        recoveryEnvironmentConfigFlags = recoveryEnvironmentConfigFlags | RecoveryEnvironmentConfigurationFlags.IncludeDrDvd;
                     }
                     else
                     {
-                        recoveryEnvironmentConfigFlags = recoveryEnvironmentConfigFlags & ~RecoveryEnvironmentConfigurationFlags.IncludeDrivers;
+                        recoveryEnvironmentConfigFlags = recoveryEnvironmentConfigFlags & ~RecoveryEnvironmentConfigurationFlags.IncludeDrDvd;
                     }
                 }
 
                 ret = SystemInterface.ConfigureCpr(keyAuth, biosConfigFlags, recoveryEnvironmentConfigFlags);
             }
 
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
                 HpLogger.Log.Verbose($"Deactivate CPR: {ret}");
             else
                 HpLogger.Log.Error($"Deactivate CPR: {ret}");
@@ -301,7 +301,7 @@ namespace ixvevo.OBVIZA.CPR
 
             var ret = SystemInterface.ProvisionCprOsImage(keyAuth, infoVersion, keyModulus, username, password, uri);
 
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
             {
                 HpLogger.Log.Verbose($"Provision Custom OS Image: {ret}");
                 CustomInformationPersistence.Set(password);
@@ -322,7 +322,7 @@ namespace ixvevo.OBVIZA.CPR
             // that enum.
             var ret = SystemInterface.DeprovisionCpr(keyAuth, (CprProvisioningFlags)deprovisionConfig);
 
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
             {
                 HpLogger.Log.Verbose($"Deprovision Custom OS Image: {ret}");
                 // The locally saved password is cleared only on success, so it stays consistent
@@ -345,7 +345,7 @@ namespace ixvevo.OBVIZA.CPR
             var ret = SystemInterface.GetCprCustomOsSettings(out osRecoveryImageUrl, out osRecoveryImageUsername, out osRecoveryImageProvisioningVersion);
             osRecoveryImagePassword = string.Empty;
 
-            if (ret == SystemReturnCode.ModuleReturnSucceede)
+            if (ret == SystemReturnCode.Success)
             {
                 HpLogger.Log.Verbose($"Get Custom OS Image Settings: {ret}");
                 osRecoveryImagePassword = CustomInformationPersistence.Get();
@@ -458,7 +458,7 @@ namespace ixvevo.OBVIZA.CPR
 
         RecoveryEnvironmentConfigurationFlags RecoveryEnvironmentConfigurationFlagDefaults()
         {
-            return RecoveryEnvironmentConfigurationFlags.IncludeDrivers | RecoveryEnvironmentConfigurationFlags.EnableRecoveryEnvironmentReporting;
+            return RecoveryEnvironmentConfigurationFlags.IncludeDrDvd | RecoveryEnvironmentConfigurationFlags.EnableRecoveryEnvironmentReporting;
         }
     }
 }

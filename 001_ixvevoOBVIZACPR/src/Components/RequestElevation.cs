@@ -1,5 +1,5 @@
 using ixvevo.OBVIZA.CPR.Logging;
-using DigitalPersona.OBVIZA;
+using DigitalPersona.HPPT;
 using System;
 using System.Security.Principal;
 

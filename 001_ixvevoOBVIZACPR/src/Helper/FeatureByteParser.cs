@@ -128,7 +128,7 @@ namespace ixvevo.OBVIZA.CPR.Helper
         /// </summary>
         /// <param name="featureByteString">string to parse</param>
         /// <returns>feature byte codes</returns>
-        public static IEnumerable<string> ParseKeys(string featureByteString)
+        public static IEnumerable<string> ParseKeys(this string featureByteString)
         {
             // Keys include codes that are not in the lookup table. Parse runs again on every call,
             // so results are not cached.

@@ -24,6 +24,50 @@ namespace ixvevo.Platform.Shared.Helper
 
         internal const uint AttemptCounterDefault = 3;
 
+        /// <summary>
+        /// The firmware's P21, CPR and VELLANEX state blobs as its GetState commands answer them
+        /// (null: a fresh firmware).
+        /// </summary>
+        internal static byte[] P21StateBlob
+        {
+            get { return Get("P21State", (byte[])null); }
+            set { Set("P21State", value); }
+        }
+
+        internal static byte[] CprStateBlob
+        {
+            get { return Get("CprState", (byte[])null); }
+            set { Set("CprState", value); }
+        }
+
+        internal static byte[] VellanexStateBlob
+        {
+            get { return Get("VellanexState", (byte[])null); }
+            set { Set("VellanexState", value); }
+        }
+
+        /// <summary>
+        /// The stored VELLANEX manifest, exactly as sent; while one is being sent, the received
+        /// SendManifestInfoCommand and the data so far.
+        /// </summary>
+        internal static byte[] Manifest
+        {
+            get { return Get("Manifest", (byte[])null); }
+            set { Set("Manifest", value); }
+        }
+
+        internal static byte[] PendingManifestInfo
+        {
+            get { return Get("PendingManifestInfo", (byte[])null); }
+            set { Set("PendingManifestInfo", value); }
+        }
+
+        internal static byte[] PendingManifest
+        {
+            get { return Get("PendingManifest", (byte[])null); }
+            set { Set("PendingManifest", value); }
+        }
+
         internal static string Get(string name, string defaultValue)
         {
             try

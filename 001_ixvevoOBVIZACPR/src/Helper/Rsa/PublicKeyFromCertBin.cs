@@ -9,7 +9,7 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
     /// Reads a DER or other binary certificate; returns null when it cannot be parsed or holds no
     /// RSA key. Errors are logged, not thrown.
     /// </summary>
-    sealed class PublicKeyFromCertBin : IRsaKey
+    sealed class PublicKeyFromCertBin : ixvevo.Platform.Shared.Rsa.IRsaKey
     {
         private readonly byte[] content;
 

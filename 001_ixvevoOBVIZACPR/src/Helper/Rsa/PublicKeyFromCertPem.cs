@@ -9,7 +9,7 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
     /// Reads the first PEM certificate block; returns null when either marker is missing or the
     /// footer precedes the header.
     /// </summary>
-    sealed class PublicKeyFromCertPem : IRsaKey
+    sealed class PublicKeyFromCertPem : ixvevo.Platform.Shared.Rsa.IRsaKey
     {
         public const string certHeader = "-----BEGIN CERTIFICATE-----";
         public const string certFooter = "-----END CERTIFICATE-----";

@@ -8,7 +8,7 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
     /// Unlike the other readers, this one never returns null: the 256-byte buffer comes back
     /// whether or not it was filled.
     /// </summary>
-    sealed class PublicKeyFromPKCS1Pem : IRsaKey
+    sealed class PublicKeyFromPKCS1Pem : ixvevo.Platform.Shared.Rsa.IRsaKey
     {
         public const string keyHeader = "-----BEGIN RSA PUBLIC KEY-----";
         public const string keyFooter = "-----END RSA PUBLIC KEY-----";

@@ -9,7 +9,7 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
     /// <summary>
     /// Accepts only one fixed 294-byte key layout. Any other layout is logged and yields null.
     /// </summary>
-    sealed class PublicKeyFromX509Pem : IRsaKey
+    sealed class PublicKeyFromX509Pem : ixvevo.Platform.Shared.Rsa.IRsaKey
     {
         public const string keyHeader = "-----BEGIN PUBLIC KEY-----";
         public const string keyFooter = "-----END PUBLIC KEY-----";
