@@ -1,4 +1,4 @@
-using NorteNor.OBVIZA;
+using DigitalPersona.HPPT;
 using ixvevo.Platform.Shared.Bios.HardwarePersistence;
 using System;
 using System.Runtime.InteropServices;

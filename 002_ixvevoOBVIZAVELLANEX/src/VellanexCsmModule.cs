@@ -1,6 +1,6 @@
 using Autofac;
 using Caliburn.Micro;
-using NorteNor.OBVIZA;
+using DigitalPersona.HPPT;
 using ixvevo.OBVIZA.VELLANEX.Components;
 using ixvevo.OBVIZA.VELLANEX.Logging;
 using ixvevo.OBVIZA.VELLANEX.Properties;

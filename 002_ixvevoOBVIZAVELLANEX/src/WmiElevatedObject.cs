@@ -1,4 +1,4 @@
-using NorteNor.OBVIZA;
+using DigitalPersona.HPPT;
 using ixvevo.Platform.Shared;
 using ixvevo.Platform.Shared.Bios.HardwarePersistence;
 using ixvevo.Platform.Shared.Bios.P21;
@@ -50,7 +50,7 @@ namespace ixvevo.OBVIZA.VELLANEX
             SystemReturnCode result = SystemInterface.DeactivateVellanex(keyAuth);
             HpLogger.Log.Verbose(string.Format($"VellanexCommand() Result:{result}"));
 
-            if (result != SystemReturnCode.SUCCESS)
+            if (result != SystemReturnCode.Success)
             {
                 HpLogger.Log.Error(string.Format($"Deactivate VELLANEX error: {result}"));
             }
@@ -103,7 +103,7 @@ namespace ixvevo.OBVIZA.VELLANEX
             SystemReturnCode result = SystemInterface.VellanexProvision(keyAuth);
             HpLogger.Log.Verbose(string.Format($"VellanexProvision() Result: {result}"));
 
-            if (result != SystemReturnCode.SUCCESS)
+            if (result != SystemReturnCode.Success)
             {
                 HpLogger.Log.Error(string.Format($"Provision VELLANEX error: {result}"));
             }
@@ -124,13 +124,13 @@ namespace ixvevo.OBVIZA.VELLANEX
             SystemReturnCode result = SystemInterface.ProvisionKekCertificate(keyAuth, doohickey);
             HpLogger.Log.Verbose(string.Format($"ProvisionKekCertificate() Result: {result}"));
 
-            if (result == SystemReturnCode.SUCCESS)
+            if (result == SystemReturnCode.Success)
             {
                 result = SystemInterface.UpdateSignKey(keyAuth);
                 HpLogger.Log.Verbose(string.Format($"UpdateSignKey() Result: {result}"));
             }
 
-            if (result != SystemReturnCode.SUCCESS)
+            if (result != SystemReturnCode.Success)
             {
                 HpLogger.Log.Error(string.Format($"Provision P21 error: {result}"));
             }
@@ -153,7 +153,7 @@ namespace ixvevo.OBVIZA.VELLANEX
             SystemReturnCode result = SystemInterface.VellanexSendManifest(keyAuth, reducedManifestBytes);
             HpLogger.Log.Verbose(string.Format($"VellanexSendManifest() Result: {result}"));
 
-            if (result != SystemReturnCode.SUCCESS)
+            if (result != SystemReturnCode.Success)
             {
                 HpLogger.Log.Error(string.Format($"Send manifest to BIOS error: {result}"));
             }
@@ -175,7 +175,7 @@ namespace ixvevo.OBVIZA.VELLANEX
             SystemReturnCode result = SystemInterface.GetVellanexManifest(out manifestBytes);
             HpLogger.Log.Verbose(string.Format($"GetVellanexManifest() Result: {result}"));
 
-            if (result == SystemReturnCode.SUCCESS)
+            if (result == SystemReturnCode.Success)
             {
                 manifest = ManifestHelper.DecompressManifest(manifestBytes);
             }

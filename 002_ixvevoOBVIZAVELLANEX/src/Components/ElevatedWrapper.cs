@@ -1,4 +1,4 @@
-using NorteNor.OBVIZA;
+using DigitalPersona.HPPT;
 
 namespace ixvevo.OBVIZA.VELLANEX.Components
 {

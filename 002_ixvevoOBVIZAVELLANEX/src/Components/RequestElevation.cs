@@ -1,5 +1,5 @@
 using System;
-using DigitalPersona.OBVIZA;
+using DigitalPersona.HPPT;
 using ixvevo.OBVIZA.VELLANEX.Logging;
 
 namespace ixvevo.OBVIZA.VELLANEX.Components

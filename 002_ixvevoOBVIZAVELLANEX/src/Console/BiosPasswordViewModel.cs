@@ -4,6 +4,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Security;
 
 using ixvevo.OBVIZA.VELLANEX.Helper;
+using ixvevo.Platform.Shared.Helper;
 
 namespace ixvevo.OBVIZA.VELLANEX.Console
 {

@@ -77,13 +77,13 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
             IsQuarantineEnabled = manifestToMerge.IsQuarantineEnabled;
             IsQuarantineHidden = manifestToMerge.IsQuarantineHidden;
 
-            // A NotSupported mode in the merged manifest means it carries no choice, so the
+            // An unknown mode in the merged manifest means it carries no choice, so the
             // current mode is kept.
-            if (manifestToMerge.OperationMode != OperationMode.NotSupported)
+            if (manifestToMerge.OperationMode != OperationMode.unknown)
             {
                 OperationMode = manifestToMerge.OperationMode;
             }
-            if (manifestToMerge.RepetitionRule != RepetitionRule.NotSupported)
+            if (manifestToMerge.RepetitionRule != RepetitionRule.unknown)
             {
                 RepetitionRule = manifestToMerge.RepetitionRule;
             }
