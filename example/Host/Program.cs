@@ -94,7 +94,7 @@ namespace Host
             foreach (var target in targets)
             {
                 object page = scope.IsRegisteredWithName<INavigationExtension>(target)
-                    ? scope.ResolveNamed<INavigationExtension>(target)
+                    ? (object)scope.ResolveNamed<INavigationExtension>(target)
                     : extensions.FirstOrDefault(e => (string)Get(e, ExtensionMetadata.Id) == target)?.Value;
                 System.Console.WriteLine();
                 System.Console.WriteLine($"== {target}: {page?.GetType().FullName ?? "not found"}");
