@@ -1,3 +1,4 @@
+// Stand-in for the firmware (the BIOS WMI interface), used only in emulation.
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;

@@ -1,3 +1,4 @@
+// Stand-in for the TPM, used only in emulation.
 using System;
 using System.Linq;
 using System.Security.Cryptography;
