@@ -87,14 +87,18 @@ namespace Security.Tests.Vellanex
             Assert.Equal("1.0.0.0", console.VersionText);
             Assert.True(console.Manifest.IsDefault);
             Assert.False(console.CanSubmitButton || console.CanDefaultButton);
+            Assert.Equal(new[] { "Security", "Antivirus", "Disk encryption", "Firewall", "Block inbound", "Block outbound" },
+                Flatten(console.Manifest).Select(c => c.Name));
         }
 
         [Fact]
-        public void WizardRefusesAPinThatDiffersFromItsConfirmation()
+        public void WizardRefusesANewPinTheRulesRefuse()
         {
             var container = Build();
 
             Assert.False(Enroll(container, Pin, "654321"));
+            Assert.False(Enroll(container, "", ""));
+            Assert.False(Enroll(container, "12", "12"));
             Assert.Equal(RegistrationState.P21Unprovisioned, Console(container).State);
         }
 

@@ -1,8 +1,8 @@
-using System.Linq;
 using System.Security;
 using Caliburn.Micro;
 using DigitalPersona.HPPT;
 using ixvevo.OBVIZA.VELLANEX.Components;
+using ixvevo.OBVIZA.VELLANEX.Console;
 using ixvevo.OBVIZA.VELLANEX.Helper;
 using ixvevo.OBVIZA.VELLANEX.Logging;
 using ixvevo.OBVIZA.VELLANEX.Properties;
@@ -19,15 +19,23 @@ namespace ixvevo.OBVIZA.VELLANEX.Wizard
     [Extension("C9A2D8C0-E83B-45D2-91F8-00010C5DC9C8", "BB2E9805-66DE-4592-83FE-D16484B7A08A", Order = 20)]
     public class PageViewModel : Screen, IExtension
     {
+        private readonly IWindowManager m_WindowManager;
         private readonly IRequestElevation<IWmiElevatedObject> m_RequestElevation;
+        /// <summary>
+        /// Holds the PIN and its confirmation, so the page follows the PIN dialog's rules: create
+        /// mode while P21 is not provisioned, enter mode once it is.
+        /// </summary>
+        private TpmPinViewModel m_PinRules;
         private ElevatedWrapper<IWmiElevatedObject> m_Elevation;
         private bool m_EnableVellanex;
         private bool m_IsP21Provisioned;
         private bool m_IsCompleted;
 
-        public PageViewModel(IRequestElevation<IWmiElevatedObject> requestElevation)
+        public PageViewModel(IWindowManager windowManager, IRequestElevation<IWmiElevatedObject> requestElevation)
         {
+            m_WindowManager = windowManager;
             m_RequestElevation = requestElevation;
+            m_PinRules = new TpmPinViewModel(windowManager, true);
         }
 
         public override string DisplayName => Strings.AppTitle;
@@ -47,9 +55,29 @@ namespace ixvevo.OBVIZA.VELLANEX.Wizard
         /// </summary>
         public SecureString Password { get; set; } = new SecureString();
 
-        public SecureString Pin { get; set; } = new SecureString();
+        public SecureString Pin
+        {
+            get => m_PinRules.Pin;
+            set
+            {
+                m_PinRules.Pin = value;
+                NotifyOfPropertyChange(nameof(Pin));
+                NotifyOfPropertyChange(nameof(Error));
+            }
+        }
 
-        public SecureString ConfirmPin { get; set; } = new SecureString();
+        public SecureString ConfirmPin
+        {
+            get => m_PinRules.ConfirmPin;
+            set
+            {
+                m_PinRules.ConfirmPin = value;
+                NotifyOfPropertyChange(nameof(ConfirmPin));
+                NotifyOfPropertyChange(nameof(Error));
+            }
+        }
+
+        public string Error => m_PinRules.Error;
 
         /// <summary>
         /// True when P21 is provisioned already: the PIN is the existing one.
@@ -85,17 +113,19 @@ namespace ixvevo.OBVIZA.VELLANEX.Wizard
                 m_Elevation.Instance.Instance.GetP21State(out provisionState);
                 IsP21Provisioned = (P21ProvisionState)provisionState == P21ProvisionState.Provisioned;
             }
+            m_PinRules = new TpmPinViewModel(m_WindowManager, !IsP21Provisioned);
+            NotifyOfPropertyChange(nameof(Error));
             HpLogger.Log.TraceOut();
         }
 
         /// <summary>
-        /// Enrols once, when VELLANEX is chosen and elevation was granted.
+        /// Enrols once, when VELLANEX is chosen, the PIN rules accept the PIN and elevation was granted.
         /// </summary>
         protected override void OnDeactivate(bool close)
         {
             HpLogger.Log.TraceIn();
             base.OnDeactivate(close);
-            if (EnableVellanex && !IsCompleted && m_Elevation.Result == ElevationResult.Success)
+            if (EnableVellanex && !IsCompleted && m_PinRules.CanSubmit && m_Elevation.Result == ElevationResult.Success)
             {
                 IsCompleted = Enroll(m_Elevation.Instance.Instance);
             }
@@ -108,11 +138,6 @@ namespace ixvevo.OBVIZA.VELLANEX.Wizard
             uint result = 0;
             if (!IsP21Provisioned)
             {
-                if (!keyAuth.SequenceEqual(ConfirmPin.SecureStringToHashedByteArray()))
-                {
-                    HpLogger.Log.Error("The PIN and its confirmation differ");
-                    return false;
-                }
                 result = elevatedObject.ProvisionP21(keyAuth, Password.ToActualString());
             }
             if (result == 0)
