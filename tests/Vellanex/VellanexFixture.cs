@@ -100,7 +100,16 @@ namespace Security.Tests.Vellanex
             page.Pin = Secure(pin);
             page.ConfirmPin = Secure(confirmPin);
             page.Deactivate(false);
+            return Review(container);
+        }
+
+        /// <summary>
+        /// Shows the review page again, as the wizard does after the page; true when it shows VELLANEX done.
+        /// </summary>
+        protected static bool Review(IContainer container)
+        {
             var review = (ReviewViewModel)Extension(container, ReviewId).Value;
+            review.Deactivate(false);
             review.Activate();
             return review.IsCompleted;
         }

@@ -10,6 +10,7 @@ using ixvevo.OBVIZA.VELLANEX.Console;
 using ixvevo.OBVIZA.VELLANEX.Notifications;
 using ixvevo.OBVIZA.VELLANEX.Properties;
 using ixvevo.OBVIZA.VELLANEX.ViewModels;
+using ixvevo.OBVIZA.VELLANEX.Wizard;
 using ixvevo.Platform.Shared;
 using ixvevo.Platform.Shared.Helper;
 using Xunit;
@@ -96,10 +97,17 @@ namespace Security.Tests.Vellanex
         {
             var container = Build();
 
-            Assert.False(Enroll(container, Pin, "654321"));
             Assert.False(Enroll(container, "", ""));
             Assert.False(Enroll(container, "12", "12"));
+            Assert.False(Enroll(container, Pin, "654321"));
             Assert.Equal(RegistrationState.P21Unprovisioned, Console(container).State);
+
+            // Back on the same page, the PIN typed before stays; only the confirmation is corrected.
+            var page = (PageViewModel)Extension(container, PageId).Value;
+            page.Activate();
+            page.ConfirmPin = Secure(Pin);
+            page.Deactivate(false);
+            Assert.True(Review(container));
         }
 
         [Fact]

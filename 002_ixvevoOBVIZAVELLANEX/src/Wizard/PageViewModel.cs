@@ -113,7 +113,8 @@ namespace ixvevo.OBVIZA.VELLANEX.Wizard
                 m_Elevation.Instance.Instance.GetP21State(out provisionState);
                 IsP21Provisioned = (P21ProvisionState)provisionState == P21ProvisionState.Provisioned;
             }
-            m_PinRules = new TpmPinViewModel(m_WindowManager, !IsP21Provisioned);
+            // The new rules take over what the password boxes handed over on an earlier visit.
+            m_PinRules = new TpmPinViewModel(m_WindowManager, !IsP21Provisioned) { Pin = Pin, ConfirmPin = ConfirmPin };
             NotifyOfPropertyChange(nameof(Error));
             HpLogger.Log.TraceOut();
         }
