@@ -98,6 +98,11 @@ namespace Security.Tests.Cpr
         public void CustomImageIsProvisionedFromEachKeyFileAndDeprovisioned(string pemLabel)
         {
             var file = Path.Combine(Root, "custom.key");
+            File.WriteAllBytes(file, KeyFile(pemLabel).Take(200).ToArray());
+            AppSettings.CustomKeyPath = file;
+            Console().ProvisionCustomImage();
+            Assert.Empty(Dialogs.Shown);
+
             File.WriteAllBytes(file, KeyFile(pemLabel));
             var text = Encoding.ASCII.GetString(File.ReadAllBytes(file));
             var reader = pemLabel == "CERTIFICATE" ? new PublicKeyFromCertPem(text)

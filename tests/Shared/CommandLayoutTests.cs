@@ -115,7 +115,7 @@ namespace Security.Tests.Shared
         }
 
         [Fact]
-        public void RecoveryEnvironmentCommandRoundTripsAndAShortBufferLeavesLaterFieldsUnset()
+        public void RecoveryEnvironmentCommandRoundTripsAndAShortBufferIsRefused()
         {
             var command = new ProvisionCprRecoveryEnvironmentCommand
             {
@@ -133,9 +133,7 @@ namespace Security.Tests.Shared
             Assert.Equal("pw", read.Password);
             Assert.Equal(command.Uri, read.Uri);
 
-            var truncated = ProvisionCprRecoveryEnvironmentCommand.FromBytes(bytes.Take(100).ToArray());
-            Assert.Equal(7u, truncated.OsRecoveryCounter);
-            Assert.Null(truncated.Uri);
+            Assert.Null(ProvisionCprRecoveryEnvironmentCommand.FromBytes(bytes.Take(100).ToArray()));
         }
 
         [Fact]

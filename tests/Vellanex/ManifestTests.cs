@@ -51,6 +51,11 @@ namespace Security.Tests.Vellanex
             Assert.Equal(3, saved.GetItemWatchStatus(B));
             var options = ((WatchedItem)((Group)saved.Items.Single()).Items[2]).Items.Cast<OptionItem>();
             Assert.Equal(new[] { 0, 1 }, options.Select(o => o.Selected));
+
+            var group = new ManifestViewModel(Read(Manifest("1", "1", "high")), Read(Manifest("2", "1", "low")), null);
+            Item(group, "G").ResetToDefault();
+            Assert.False(Item(group, "A").IsSelected);
+            Assert.True(Item(group, "B").IsSelected);
         }
 
         [Fact]

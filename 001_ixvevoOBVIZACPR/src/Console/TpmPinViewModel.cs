@@ -117,6 +117,7 @@ namespace ixvevo.OBVIZA.CPR.Console
                 {
                     return;
                 }
+                m_Pin?.Dispose();
                 m_Pin = value;
                 ValidatePin();
                 NotifyOfPropertyChange();
@@ -134,6 +135,7 @@ namespace ixvevo.OBVIZA.CPR.Console
                 {
                     return;
                 }
+                m_ConfirmPin?.Dispose();
                 m_ConfirmPin = value;
                 ValidatePin();
                 NotifyOfPropertyChange();
@@ -241,8 +243,8 @@ namespace ixvevo.OBVIZA.CPR.Console
         private bool _DisposedValue = false; // To detect redundant calls
 
         /// <summary>
-        /// Only the explicit Dispose call frees the SecureStrings. The finalizer passes false and
-        /// touches no managed objects.
+        /// Only the explicit Dispose call frees the current SecureStrings; a replaced one is freed by
+        /// the setter. The finalizer passes false and touches no managed objects.
         /// </summary>
         void Dispose(bool disposing)
         {

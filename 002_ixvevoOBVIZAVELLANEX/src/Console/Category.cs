@@ -136,6 +136,7 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
                         var messageResult = s_screenHelper.ShowMessagePrompt(string.Format(Strings.HPProductCheckMessage, Name));
                         value = messageResult;
                     }
+                    key?.Dispose();
                 }
                 // A null value is stored as false, so a group setter cannot hold the indeterminate
                 // state except through recomputation from children.
@@ -299,10 +300,16 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
 
         /// <summary>
         /// Goes through the IsSelected setter, so the installed-key prompt and the propagation to
-        /// children also run.
+        /// children also run. A group has no default of its own: each child is reset to its own.
         /// </summary>
         public void ResetToDefault()
         {
+            if (m_defaultSelected == null)
+            {
+                GetChildren().Apply(child => child.ResetToDefault());
+                return;
+            }
+
             IsSelected = m_defaultSelected;
         }
     }

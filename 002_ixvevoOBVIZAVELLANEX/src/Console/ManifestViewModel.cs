@@ -295,6 +295,9 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
                         // variant.
                         category.IsSelected = watchStatus == 1 || watchStatus == 3;
                     }
+
+                    // An item's own children are merged after it, each by its own status.
+                    UpdateCategories(category.GetChildren(), manifestToMerge);
                 }
             }
         }

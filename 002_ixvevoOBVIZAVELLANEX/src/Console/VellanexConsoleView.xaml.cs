@@ -41,10 +41,14 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
             // start expend empty panel width to differentValue
             if (differentValue > 10)
             {
-                // The spacer is only resized when more than 10 units remain; otherwise it keeps
-                // its last width. Example: a 400-wide panel with three 100-wide buttons gives
+                // The spacer takes what remains when more than 10 units do; otherwise it shrinks
+                // to nothing. Example: a 400-wide panel with three 100-wide buttons gives
                 // 400-300-20 = 80.
                 EmptyPanel.Width = differentValue;
+            }
+            else
+            {
+                EmptyPanel.Width = 0;
             }
         }
     }

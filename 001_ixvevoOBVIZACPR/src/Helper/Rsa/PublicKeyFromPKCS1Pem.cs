@@ -5,8 +5,7 @@ using ixvevo.OBVIZA.CPR.Logging;
 namespace ixvevo.OBVIZA.CPR.Helper.Rsa
 {
     /// <summary>
-    /// Unlike the other readers, this one never returns null: the 256-byte buffer comes back
-    /// whether or not it was filled.
+    /// Returns null when either marker is missing or the key cannot be read, as the other readers do.
     /// </summary>
     sealed class PublicKeyFromPKCS1Pem : ixvevo.Platform.Shared.Rsa.IRsaKey
     {
@@ -21,7 +20,7 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
 
         public byte[] modulus()
         {
-            byte[] mod = new byte[256];
+            byte[] mod = null;
             int keyHeaderIndex = content.IndexOf(keyHeader, StringComparison.Ordinal);
             int keyFooterIndex = content.IndexOf(keyFooter, StringComparison.Ordinal);
             try
@@ -31,12 +30,14 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
                     string key = content.Substring(keyHeaderIndex + keyHeader.Length, keyFooterIndex - keyHeaderIndex - keyHeader.Length).Trim();
                     // Assumes a 2048-bit modulus at a fixed offset of 9. Decoded data shorter than
                     // 265 bytes (9 + 256) makes BlockCopy throw, which is then logged.
+                    mod = new byte[256];
                     System.Buffer.BlockCopy(Convert.FromBase64String(key), 9, mod, 0, mod.Length);
                 }
             }
             catch (Exception e)
             {
                 HpLogger.Log.Exception(e, "Unable to interpret the PEM content.");
+                mod = null;
             }
             return mod;
         }

@@ -21,8 +21,7 @@ namespace ixvevo.Platform.Shared.Bios.PlatformRecovery
         public string Uri;
 
         /// <summary>
-        /// Exceptions are logged and swallowed; a truncated buffer returns an object with later
-        /// fields unset.
+        /// Exceptions are logged and swallowed; a truncated or malformed buffer returns null.
         /// </summary>
         public static ProvisionCprOsImageCommand FromBytes(byte[] commandBytes)
         {
@@ -74,6 +73,7 @@ namespace ixvevo.Platform.Shared.Bios.PlatformRecovery
             catch (Exception ex)
             {
                 HpLogger.Log.Exception(ex, "VELLANEX Exception");
+                cmd = null;
             }
             
             return cmd;

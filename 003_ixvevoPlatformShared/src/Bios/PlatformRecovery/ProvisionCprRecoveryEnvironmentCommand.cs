@@ -21,8 +21,8 @@ namespace ixvevo.Platform.Shared.Bios.PlatformRecovery
         public string Uri;
 
         /// <summary>
-        /// Any parse failure is logged and swallowed, so callers get a partly filled object with
-        /// later fields left at defaults rather than an exception.
+        /// Any parse failure is logged and swallowed, so callers get null rather than an exception
+        /// or a partly filled object.
         /// </summary>
         public static ProvisionCprRecoveryEnvironmentCommand FromBytes(byte[] commandBytes)
         {
@@ -78,6 +78,7 @@ namespace ixvevo.Platform.Shared.Bios.PlatformRecovery
             catch (Exception ex)
             {
                 HpLogger.Log.Exception(ex, "VELLANEX Exception");
+                cmd = null;
             }
             
             return cmd;
