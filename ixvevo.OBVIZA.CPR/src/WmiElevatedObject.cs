@@ -453,7 +453,7 @@ namespace ixvevo.OBVIZA.CPR
 
         BiosConfigurationFlags BiosConfigurationFlagDefaults()
         {
-            return BiosConfigurationFlags.EnableCpr | BiosConfigurationFlags.SkipSecondaryBootOption | BiosConfigurationFlags.RestoreOnReboot | BiosConfigurationFlags.AttemptUsbCprIfNoOtherOptionSuccessid;
+            return BiosConfigurationFlags.EnableCpr | BiosConfigurationFlags.SkipSecondaryBootOption | BiosConfigurationFlags.RestoreOnReboot | BiosConfigurationFlags.AttemptUsbCprIfNoOtherOptionSucceeds;
         }
 
         RecoveryEnvironmentConfigurationFlags RecoveryEnvironmentConfigurationFlagDefaults()

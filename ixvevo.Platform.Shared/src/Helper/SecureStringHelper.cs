@@ -11,8 +11,7 @@ namespace ixvevo.Platform.Shared.Helper
         /// </summary>
         public static bool IsValid(this SecureString secureString)
         {
-            var plain = secureString.ToActualString();
-            foreach (var c in plain)
+            foreach (var c in secureString.ToActualString())
             {
                 if (!char.IsDigit(c))
                 {

@@ -19,16 +19,16 @@ namespace ixvevo.Platform.Shared.Logging
         private readonly Level m_MinLevel;
         private readonly long m_MaxSize;
 
-        public LogListenerFile(Level level, string appName, string minLevelValue, string fileName, string maxSizeValue)
+        public LogListenerFile(Level defaultMinLevel, string appName, string minLevelValue, string fileName, string maxSizeValue)
         {
             m_AppName = appName;
-            m_MinLevel = level;
+            m_MinLevel = defaultMinLevel;
             m_MaxSize = DefaultMaxSize;
             try
             {
                 using (var reader = RegistryHelper.LocalMachineRead(RegistryKey))
                 {
-                    m_MinLevel = (Level)reader.Get(minLevelValue, (uint)level);
+                    m_MinLevel = (Level)reader.Get(minLevelValue, (uint)defaultMinLevel);
                     m_MaxSize = reader.Get(maxSizeValue, DefaultMaxSize);
                 }
             }

@@ -54,10 +54,10 @@ namespace ixvevo.Platform.Shared.Tpm
         ManagementState IsRemotelyManaged(P21State p21state);
         TpmReturnCode GenerateP21Keys(byte[] keyAuth);
         /// <summary>
-        /// N is the public modulus of the key; the KEK and sign keys are read separately.
+        /// The out value is the public modulus of the key; the KEK and sign keys are read separately.
         /// </summary>
-        TpmReturnCode GetKekModulus(out byte[] N);
-        TpmReturnCode GetSignModulus(out byte[] N);
+        TpmReturnCode GetKekModulus(out byte[] modulus);
+        TpmReturnCode GetSignModulus(out byte[] modulus);
         /// <summary>
         /// The stored hash is later checked with IsManifestHashCorrect; authValue guards the NV
         /// storage.

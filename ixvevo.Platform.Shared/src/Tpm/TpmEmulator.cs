@@ -122,14 +122,14 @@ namespace ixvevo.Platform.Shared.Tpm
                 : ManagementState.RemotelyManagedPublicModulusDontMatch;
         }
 
-        public TpmReturnCode GetKekModulus(out byte[] N)
+        public TpmReturnCode GetKekModulus(out byte[] modulus)
         {
-            return GetModulus(KekKeyValue, out N);
+            return GetModulus(KekKeyValue, out modulus);
         }
 
-        public TpmReturnCode GetSignModulus(out byte[] N)
+        public TpmReturnCode GetSignModulus(out byte[] modulus)
         {
-            return GetModulus(SignKeyValue, out N);
+            return GetModulus(SignKeyValue, out modulus);
         }
 
         /// <summary>

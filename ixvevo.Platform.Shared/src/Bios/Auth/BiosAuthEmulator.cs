@@ -17,15 +17,15 @@ namespace ixvevo.Platform.Shared.Bios.Auth
         public bool IsPasswordSet()
         {
             HpLogger.Log.TraceIn();
-            var t = WmiBiosEmulatorSettings.BiosPassword != string.Empty;
-            HpLogger.Log.TraceOut($"Return: {t}");
-            return t;
+            var isSet = WmiBiosEmulatorSettings.BiosPassword != string.Empty;
+            HpLogger.Log.TraceOut($"Return: {isSet}");
+            return isSet;
         }
 
         public bool VerifyPassword(string password)
         {
             HpLogger.Log.TraceIn();
-            var t = false;
+            var isValid = false;
 
             // Once the attempt counter reaches zero every password is rejected, even the correct
             // one, so the emulator mimics a lockout.
@@ -33,11 +33,11 @@ namespace ixvevo.Platform.Shared.Bios.Auth
             {
                 // Plain ordinal string comparison against the single stored password; user and
                 // admin passwords are not distinguished here.
-                t = WmiBiosEmulatorSettings.BiosPassword == password;
+                isValid = WmiBiosEmulatorSettings.BiosPassword == password;
             }
 
-            HpLogger.Log.TraceOut($"Return: {t}");
-            return t;
+            HpLogger.Log.TraceOut($"Return: {isValid}");
+            return isValid;
         }
     }
 }

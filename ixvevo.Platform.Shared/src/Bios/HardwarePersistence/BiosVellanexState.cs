@@ -19,23 +19,23 @@ namespace ixvevo.Platform.Shared.Bios.HardwarePersistence
         /// <summary>
         /// Raw VellanexFlags byte 3, meaning the two lowest flag bits are set.
         /// </summary>
-        public const byte DefaultVellanexFlags = 3;
+        public const byte DefaultVellanexFlags = (byte)(VellanexFlags.EnableVellanexPersistenceViaWpbt | VellanexFlags.VellanexAgentShouldLogToWel);
 
         /// <summary>
         /// Only bit 0 of the first byte is read. BitArray numbers the bits of each byte from the
-        /// least significant bit, so ba[0] is the low bit of b[0]. The other 31 bits are ignored.
+        /// least significant bit, so bits[0] is the low bit of bytes[0]. The other 31 bits are ignored.
         /// </summary>
-        private static VellanexStateCapabilities ParseCapabilities(byte[] b)
+        private static VellanexStateCapabilities ParseCapabilities(byte[] bytes)
         {
-            var ba = new BitArray(b);
-            var retVal = VellanexStateCapabilities.None;
+            var bits = new BitArray(bytes);
+            var capabilities = VellanexStateCapabilities.None;
 
-            if (ba[0])
+            if (bits[0])
             {
-                retVal |= VellanexStateCapabilities.GetManifestEncryptionSupported;
+                capabilities |= VellanexStateCapabilities.GetManifestEncryptionSupported;
             }
 
-            return retVal;
+            return capabilities;
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace ixvevo.Platform.Shared.Bios.HardwarePersistence
         public BiosVellanexState(VellanexActivationState activationState, byte majorVersion, byte minorVersion,
             VellanexFlags flags, byte[] activationNonce, UInt16 vellanexRestartMax, UInt16 vellanexRestartCount,
             uint maxSupportedManifestSize, uint manifestSize, uint vellanex1stHeartbeatTimeout, uint vellanexHeartbeatTimeout,
-            uint forcedShutdownTimeout, byte[] vellanexTransportMod, uint vellanexCommandCounter, uint vellanexManifestCounter)
+            uint forcedShutdownTimeout, byte[] sha256VellanexTransportPublicKeyModulus, uint vellanexCommandCounter, uint vellanexManifestCounter)
         {
             this.ActivationState = activationState;
             this.MajorVersion = majorVersion;
@@ -121,7 +121,7 @@ namespace ixvevo.Platform.Shared.Bios.HardwarePersistence
             this.Vellanex1stHeartbeatTimeout = vellanex1stHeartbeatTimeout;
             this.VellanexHeartbeatTimeout = vellanexHeartbeatTimeout;
             this.ForcedShutdownTimeout = forcedShutdownTimeout;
-            this.Sha256VellanexTransportPublicKeyModulus = vellanexTransportMod;
+            this.Sha256VellanexTransportPublicKeyModulus = sha256VellanexTransportPublicKeyModulus;
             this.VellanexCommandCounter = vellanexCommandCounter;
             this.VellanexManifestCounter = vellanexManifestCounter;
         }

@@ -26,7 +26,7 @@ namespace ixvevo.Platform.Shared.Bios.HardwarePersistence
             // while the full manifest is still appended.
             var manifestSizeBytes = BitConverter.GetBytes((UInt16)Manifest.Length);
 
-            return ByteHelper.Combine(new[] { vellanexCommandWmiKindBytes, timeStampBytes, manifestSizeBytes, Manifest });
+            return ByteHelper.Combine(vellanexCommandWmiKindBytes, timeStampBytes, manifestSizeBytes, Manifest);
         }
     }
 }

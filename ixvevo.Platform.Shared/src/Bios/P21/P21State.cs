@@ -33,7 +33,7 @@ namespace ixvevo.Platform.Shared.Bios.P21
             state.ByteReserved = data[3];
 
             // Capabilities are four bytes at offset 4, but only the two lowest bits are mapped.
-            state.Capabilities = ParseCapabilities(ByteHelper.SubArray<byte>(data, 4, 4));
+            state.Capabilities = ParseCapabilities(ByteHelper.SubArray(data, 4, 4));
 
             state.P21Counter = BitConverter.ToUInt32(data, 8);
             Array.Copy(data, 12, state.Reserved1, 0, state.Reserved1.Length);

@@ -11,7 +11,7 @@ namespace ixvevo.Platform.Shared.Bios.PlatformRecovery
         EnableCpr                              = 0x00000001,
         SkipSecondaryBootOption                = 0x00000002,
         RestoreOnReboot                        = 0x00000004,
-        AttemptUsbCprIfNoOtherOptionSuccessid  = 0x00000008,
+        AttemptUsbCprIfNoOtherOptionSucceeds   = 0x00000008,
         EnableBiosSecureErase                  = 0x00000010,
         EnableNetworkBasedRecovery             = 0x00000020,
         EnableSecureStorageRecovery            = 0x00000040,

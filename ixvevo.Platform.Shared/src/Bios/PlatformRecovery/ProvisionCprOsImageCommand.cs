@@ -32,14 +32,10 @@ namespace ixvevo.Platform.Shared.Bios.PlatformRecovery
                 HpLogger.Log.Verbose($"command byte size: {commandBytes.Length}");
 
                 // Parse
-                var osRecoveryCounter = new byte[4];
-                Array.Copy(commandBytes, 0, osRecoveryCounter, 0, osRecoveryCounter.Length);
-                cmd.OsRecoveryCounter = BitConverter.ToUInt32(osRecoveryCounter, 0);
+                cmd.OsRecoveryCounter = BitConverter.ToUInt32(commandBytes, 0);
                 HpLogger.Log.Verbose($"osRecoveryCounter: {cmd.OsRecoveryCounter}");
 
-                var infoVersion = new byte[2];
-                Array.Copy(commandBytes, 4, infoVersion, 0, infoVersion.Length);
-                cmd.InfoVersion = BitConverter.ToUInt16(infoVersion, 0);
+                cmd.InfoVersion = BitConverter.ToUInt16(commandBytes, 4);
                 HpLogger.Log.Verbose($"infoVersion: {cmd.InfoVersion}");
 
                 Array.Copy(commandBytes, 6, cmd.Modulus, 0, cmd.Modulus.Length);
@@ -63,7 +59,7 @@ namespace ixvevo.Platform.Shared.Bios.PlatformRecovery
                 // Example: username 5 and password 8 give 264 + 5 + 8 = 277.
                 var uriStart = 264 + cmd.UsernameByteSize + cmd.PasswordByteSize;
                 // The URI is unprefixed and runs to the end, so nothing may be appended after it.
-                var uriByteSize = (commandBytes.Length - 1) - uriStart + 1;
+                var uriByteSize = commandBytes.Length - uriStart;
                 
                 var uriBytes = new byte[uriByteSize];
                 Array.Copy(commandBytes, uriStart, uriBytes, 0, uriByteSize);
