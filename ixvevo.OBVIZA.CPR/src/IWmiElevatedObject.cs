@@ -36,8 +36,8 @@ namespace ixvevo.OBVIZA.CPR
         /// <summary>
         /// Time is a double because TimeSpan is not passed across this interface.
         /// </summary>
-        bool IsImageDownloadScheduled(out double time, out DayOfWeek[] days);
-        void CreateImageDownloadSchedule(double time, DayOfWeek[] days);
+        bool IsImageDownloadScheduled(out double timeInHours, out DayOfWeek[] days);
+        void CreateImageDownloadSchedule(double timeInHours, DayOfWeek[] days);
         void DeleteImageDownloadSchedule();
     }
 }

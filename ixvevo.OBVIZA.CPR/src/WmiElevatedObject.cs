@@ -36,10 +36,10 @@ namespace ixvevo.OBVIZA.CPR
         /// </summary>
         public uint IsRemotelyManaged()
         {
-            P21State pS21;
-            SystemInterface.GetP21State(out pS21);
+            P21State p21State;
+            SystemInterface.GetP21State(out p21State);
 
-            return (uint)SystemInterface.IsRemotelyManaged(pS21);
+            return (uint)SystemInterface.IsRemotelyManaged(p21State);
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace ixvevo.OBVIZA.CPR
             HpLogger.Log.Information("Get P21 State");
 
             SystemReturnCode ret;
-            var p21State = new P21State();
+            P21State p21State;
 
             ret = SystemInterface.GetP21State(out p21State);
             if (ret == SystemReturnCode.Success)

@@ -23,7 +23,7 @@ namespace ixvevo.OBVIZA.CPR.Components
                     // LocalMachine scope lets any account on this PC unprotect the value, but a
                     // copy taken to another machine cannot be decrypted; the entropy must match
                     // the one used by Set.
-                    byte[] plainBytes = ProtectedData.Unprotect(AppSettings.CustomInformation, s_Value, DataProtectionScope.LocalMachine);
+                    byte[] plainBytes = ProtectedData.Unprotect(AppSettings.CustomInformation, s_Entropy, DataProtectionScope.LocalMachine);
                     customInformation = Encoding.UTF8.GetString(plainBytes);
                     Logging.HpLogger.Log.Verbose("Custom Information Get");
                 }
@@ -56,7 +56,7 @@ namespace ixvevo.OBVIZA.CPR.Components
                 if (customInformation != null)
                 {
                     byte[] encodedBytes = Encoding.UTF8.GetBytes(customInformation);
-                    AppSettings.CustomInformation = ProtectedData.Protect(encodedBytes, s_Value, DataProtectionScope.LocalMachine);
+                    AppSettings.CustomInformation = ProtectedData.Protect(encodedBytes, s_Entropy, DataProtectionScope.LocalMachine);
                     Logging.HpLogger.Log.Verbose("Custom Information Set");
                 }
                 else
@@ -97,6 +97,6 @@ namespace ixvevo.OBVIZA.CPR.Components
         /// <summary>
         /// Changing these entropy bytes makes every previously stored value unreadable.
         /// </summary>
-        private static readonly byte[] s_Value = System.Text.Encoding.UTF8.GetBytes("ENTROPY_PLACEHOLDER");
+        private static readonly byte[] s_Entropy = System.Text.Encoding.UTF8.GetBytes("ENTROPY_PLACEHOLDER");
     }
 }

@@ -19,13 +19,13 @@ namespace ixvevo.OBVIZA.CPR.Components
             {
                 using (var searcher = new ManagementObjectSearcher(s_ScopePath, s_Query))
                 {
-                    foreach (var managementDevice in searcher.Get())
+                    foreach (var setting in searcher.Get())
                     {
                         // The WQL LIKE already filters on this text; only the first matching
                         // setting is returned.
-                        if (managementDevice["Name"].ToString().Contains(s_FeatureBytesSetting))
+                        if (setting["Name"].ToString().Contains(s_FeatureBytesSetting))
                         {
-                            value = managementDevice.GetPropertyValue("Value").ToString();
+                            value = setting.GetPropertyValue("Value").ToString();
                             break;
                         }
                     }

@@ -21,7 +21,7 @@ namespace ixvevo.OBVIZA.CPR.Components
             {
                 using (var taskService = new TaskService())
                 {
-                    var folder = taskService.GetFolder(s_ImageDownloandTaskFolder);
+                    var folder = taskService.GetFolder(s_ImageDownloadTaskFolder);
                     // SingleOrDefault throws if two tasks share the name; the exception is caught
                     // and reported as not scheduled.
                     var task = folder?.GetTasks().SingleOrDefault(x => x.Name == s_ImageDownloadTaskName);
@@ -94,7 +94,7 @@ namespace ixvevo.OBVIZA.CPR.Components
 
                         // Passing false to CreateFolder returns the existing folder instead of
                         // failing when it is already there.
-                        taskService.RootFolder.CreateFolder(s_ImageDownloandTaskFolder, string.Empty, false).RegisterTaskDefinition(s_ImageDownloadTaskName, taskDefinition);
+                        taskService.RootFolder.CreateFolder(s_ImageDownloadTaskFolder, string.Empty, false).RegisterTaskDefinition(s_ImageDownloadTaskName, taskDefinition);
                     }
                 }
             }
@@ -116,7 +116,7 @@ namespace ixvevo.OBVIZA.CPR.Components
             {
                 using (var taskService = new TaskService())
                 {
-                    var folder = taskService.GetFolder(s_ImageDownloandTaskFolder);
+                    var folder = taskService.GetFolder(s_ImageDownloadTaskFolder);
                     // Passing false keeps a missing task from throwing; a missing folder gives
                     // null and is skipped.
                     folder?.DeleteTask(s_ImageDownloadTaskName, false);
@@ -135,6 +135,6 @@ namespace ixvevo.OBVIZA.CPR.Components
         private static readonly string s_ImageDownloadToolPath = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "ixvevo.ImageDownloader.Tray.exe");
         private const string s_ImageDownloadToolParams = "";
         private const string s_ImageDownloadTaskName = "Image Download";
-        private const string s_ImageDownloandTaskFolder = "\\HP\\HP Sure Recover";
+        private const string s_ImageDownloadTaskFolder = "\\HP\\HP Sure Recover";
     }
 }

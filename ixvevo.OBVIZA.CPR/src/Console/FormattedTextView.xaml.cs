@@ -7,9 +7,6 @@ namespace ixvevo.OBVIZA.CPR.Console
     /// </summary>
     public partial class FormattedTextView : Window
     {
-        /// <summary>
-        /// The XAML declares no content, so the window starts empty.
-        /// </summary>
         public FormattedTextView()
         {
             InitializeComponent();

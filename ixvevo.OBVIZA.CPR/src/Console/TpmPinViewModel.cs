@@ -49,8 +49,7 @@ namespace ixvevo.OBVIZA.CPR.Console
         public void ForgotPin()
         {
 			// Show message that says you need to re-enrol to change pin.
-			var vm = new FormattedTextViewModel(m_WindowManager, Strings.ForgotPinMessage);
-            vm.ShowDialog();
+			new FormattedTextViewModel(m_WindowManager, Strings.ForgotPinMessage).ShowDialog();
         }
 
         public void Submit()

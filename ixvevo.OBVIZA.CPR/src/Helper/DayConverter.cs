@@ -69,8 +69,7 @@ namespace ixvevo.OBVIZA.CPR.Helper
             {
                 // Maps by name, so it depends on each DayOfWeek name also being a DaysOfTheWeek
                 // member name; a value outside the named days throws from Enum.Parse.
-                DaysOfTheWeek add = (DaysOfTheWeek)Enum.Parse(typeof(DaysOfTheWeek), element.ToString());
-                convert |= add;
+                convert |= (DaysOfTheWeek)Enum.Parse(typeof(DaysOfTheWeek), element.ToString());
             }
 
             return convert;

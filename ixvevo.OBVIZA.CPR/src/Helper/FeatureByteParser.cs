@@ -160,10 +160,10 @@ namespace ixvevo.OBVIZA.CPR.Helper
         {
             // Two checksum characters are produced: one from the forward pass and one from the
             // backward pass.
-            const int scaleForLUTValues = 2;
+            const int checksumLength = 2;
 
             // the crc is 2 bytes
-            char[] returnValue = new char[scaleForLUTValues];
+            char[] returnValue = new char[checksumLength];
             // For empty input the array is returned as it was created, with both elements left as
             // '\0'.
             returnValue[0] = '\0';
@@ -178,39 +178,39 @@ namespace ixvevo.OBVIZA.CPR.Helper
             }
 
             // The reversed copy lets the second pass run the same table over the characters in the
-            // opposite order. A palindrome gives equal start and end values, so it gives two equal
+            // opposite order. A palindrome gives equal forward and backward values, so it gives two equal
             // checksum characters.
             char[] reversedString = str.Reverse().ToArray();
             // Both running values start at zero before their passes begin.
-            int start = 0;
-            int end = 0;
+            int forwardCrc = 0;
+            int backwardCrc = 0;
 
             // move forward and backward over the byte sets and do the CRC calculation
             for (int i = 0; i < length; i++)
             {
                 // The XOR result indexes a 256-entry table, so every character must have a code
                 // below 256. A wider character throws IndexOutOfRangeException, which Parse
-                // catches and logs. Each table value is a byte, so start always stays in the range
+                // catches and logs. Each table value is a byte, so forwardCrc always stays in the range
                 // 0 to 255.
-                start = s_Crc8LookupTable[(start ^ str[i])];
+                forwardCrc = s_Crc8LookupTable[(forwardCrc ^ str[i])];
             }
 
             // This pass feeds the same table with the characters in reverse order, so changing the
             // order of the data changes the second checksum character.
             for (int i = 0; i < length; i++)
             {
-                // The same range rule as the forward pass applies here: end always stays in the
+                // The same range rule as the forward pass applies here: backwardCrc always stays in the
                 // range 0 to 255.
-                end = s_Crc8LookupTable[(end ^ reversedString[i])];
+                backwardCrc = s_Crc8LookupTable[(backwardCrc ^ reversedString[i])];
             }
 
-            // The alphabet has 32 characters, so the index is start % 31, which falls in the range
-            // 0 to 30. For example, start 200 gives 200 % 31 = 14, which is 'Q'. Because of this
+            // The alphabet has 32 characters, so the index is forwardCrc % 31, which falls in the range
+            // 0 to 30. For example, forwardCrc 200 gives 200 % 31 = 14, which is 'Q'. Because of this
             // modulo, the last alphabet character is never chosen.
-            returnValue[0] = s_ChecksumBytes[start % (s_ChecksumBytes.Length - 1)];
+            returnValue[0] = s_ChecksumAlphabet[forwardCrc % (s_ChecksumAlphabet.Length - 1)];
             // The second character uses the same mapping applied to the backward value. For
-            // example, end 31 gives index 0, which is 'A'.
-            returnValue[1] = s_ChecksumBytes[end % (s_ChecksumBytes.Length - 1)];
+            // example, backwardCrc 31 gives index 0, which is 'A'.
+            returnValue[1] = s_ChecksumAlphabet[backwardCrc % (s_ChecksumAlphabet.Length - 1)];
 
             // The caller compares these two characters, in order, with the first two characters of
             // the checksum segment.
@@ -221,7 +221,7 @@ namespace ixvevo.OBVIZA.CPR.Helper
         /// This list of characters used for the CRC values
         /// EXACT order is REQUIRED or CHECKSUM VALIDITY ERROR.
         /// </summary>
-        private static readonly char[] s_ChecksumBytes = "ABDEFGHMNQRTYadefghmnqrty2345789".ToArray();
+        private static readonly char[] s_ChecksumAlphabet = "ABDEFGHMNQRTYadefghmnqrty2345789".ToArray();
 
         /// <summary>
         /// Table to check the CRC

@@ -19,7 +19,7 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
         /// This prefix must match byte for byte. It is 33 bytes long, so the modulus starts at
         /// offset 33.
         /// </summary>
-        private static readonly byte[] publicKeyElement1 = new byte[]{0x30, 0x82, 0x01, 0x22,
+        private static readonly byte[] modulusPrefix = new byte[]{0x30, 0x82, 0x01, 0x22,
             0x30, 0x0d, 0x06, 0x09, 0x2a, 0x86, 0x48, 0x86, 0xf7, 0x0d, 0x01, 0x01, 0x01,
             0x05, 0x00, 0x03, 0x82, 0x01, 0x0f, 0x00, 0x30, 0x82, 0x01, 0x0a, 0x02, 0x82,
             0x01, 0x01, 0x00 };
@@ -27,7 +27,7 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
         /// <summary>
         /// This marker must sit between the modulus and the exponent, at offsets 289–290.
         /// </summary>
-        private static readonly byte[] publicKeyElement2 = new byte[] {0x02, 0x03};
+        private static readonly byte[] exponentMarker = new byte[] {0x02, 0x03};
 
         public PublicKeyFromX509Pem(string content)
         {
@@ -73,11 +73,11 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
                 throw new ArgumentException("Public key length is not 294 bytes");
             }
 
-            byte[] publicKeyElement1Received = new byte[publicKeyElement1.Length];
-            Buffer.BlockCopy(keyBinary, index, publicKeyElement1Received, 0, publicKeyElement1Received.Length);
-            index += publicKeyElement1Received.Length;
+            byte[] modulusPrefixReceived = new byte[modulusPrefix.Length];
+            Buffer.BlockCopy(keyBinary, index, modulusPrefixReceived, 0, modulusPrefixReceived.Length);
+            index += modulusPrefixReceived.Length;
 
-            if (!publicKeyElement1.SequenceEqual(publicKeyElement1Received))
+            if (!modulusPrefix.SequenceEqual(modulusPrefixReceived))
             {
                 throw new ArgumentException("Unexpected public key format");
             }
@@ -86,11 +86,11 @@ namespace ixvevo.OBVIZA.CPR.Helper.Rsa
             Buffer.BlockCopy(keyBinary, index, mod, 0, mod.Length);
             index += mod.Length;
 
-            byte[] publicKeyElement2Received = new byte[publicKeyElement2.Length];
-            Buffer.BlockCopy(keyBinary, index, publicKeyElement2Received, 0, publicKeyElement2.Length);
-            index += publicKeyElement2.Length;
+            byte[] exponentMarkerReceived = new byte[exponentMarker.Length];
+            Buffer.BlockCopy(keyBinary, index, exponentMarkerReceived, 0, exponentMarker.Length);
+            index += exponentMarker.Length;
 
-            if (!publicKeyElement2.SequenceEqual(publicKeyElement2Received))
+            if (!exponentMarker.SequenceEqual(exponentMarkerReceived))
             {
                 throw new ArgumentException("Unexpected public key format.");
             }
