@@ -28,7 +28,7 @@ namespace ixvevo.OBVIZA.VELLANEX
 		/// <summary>
 		/// Saves and hides VELLANEX activation state. It doesn't perform VELLANEX activation.
 		/// </summary>
-		uint ProvisionP21(byte[] keyAuth, string doohickey);
+		uint ProvisionP21(byte[] keyAuth, string biosPassword);
 
 		/// <summary>
 		/// Checks whether vellanex custom settings were set provisioned at last SetVellanexState.

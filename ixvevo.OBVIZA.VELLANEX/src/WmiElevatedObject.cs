@@ -48,11 +48,11 @@ namespace ixvevo.OBVIZA.VELLANEX
             HpLogger.Log.Information("Deactivate VELLANEX");
 
             SystemReturnCode result = SystemInterface.DeactivateVellanex(keyAuth);
-            HpLogger.Log.Verbose(string.Format($"VellanexCommand() Result:{result}"));
+            HpLogger.Log.Verbose($"VellanexCommand() Result:{result}");
 
             if (result != SystemReturnCode.Success)
             {
-                HpLogger.Log.Error(string.Format($"Deactivate VELLANEX error: {result}"));
+                HpLogger.Log.Error($"Deactivate VELLANEX error: {result}");
             }
 
             HpLogger.Log.TraceOut();
@@ -101,11 +101,11 @@ namespace ixvevo.OBVIZA.VELLANEX
             HpLogger.Log.Information("Provision VELLANEX");
 
             SystemReturnCode result = SystemInterface.VellanexProvision(keyAuth);
-            HpLogger.Log.Verbose(string.Format($"VellanexProvision() Result: {result}"));
+            HpLogger.Log.Verbose($"VellanexProvision() Result: {result}");
 
             if (result != SystemReturnCode.Success)
             {
-                HpLogger.Log.Error(string.Format($"Provision VELLANEX error: {result}"));
+                HpLogger.Log.Error($"Provision VELLANEX error: {result}");
             }
 
             HpLogger.Log.TraceOut();
@@ -116,23 +116,23 @@ namespace ixvevo.OBVIZA.VELLANEX
         /// The KEK certificate must be provisioned before the signing key is updated; UpdateSignKey
         /// runs only after the first step succeeds.
         /// </summary>
-        public uint ProvisionP21(byte[] keyAuth, string doohickey)
+        public uint ProvisionP21(byte[] keyAuth, string biosPassword)
         {
             HpLogger.Log.TraceIn();
             HpLogger.Log.Information("Provision P21");
 
-            SystemReturnCode result = SystemInterface.ProvisionKekCertificate(keyAuth, doohickey);
-            HpLogger.Log.Verbose(string.Format($"ProvisionKekCertificate() Result: {result}"));
+            SystemReturnCode result = SystemInterface.ProvisionKekCertificate(keyAuth, biosPassword);
+            HpLogger.Log.Verbose($"ProvisionKekCertificate() Result: {result}");
 
             if (result == SystemReturnCode.Success)
             {
                 result = SystemInterface.UpdateSignKey(keyAuth);
-                HpLogger.Log.Verbose(string.Format($"UpdateSignKey() Result: {result}"));
+                HpLogger.Log.Verbose($"UpdateSignKey() Result: {result}");
             }
 
             if (result != SystemReturnCode.Success)
             {
-                HpLogger.Log.Error(string.Format($"Provision P21 error: {result}"));
+                HpLogger.Log.Error($"Provision P21 error: {result}");
             }
 
             HpLogger.Log.TraceOut();
@@ -151,11 +151,11 @@ namespace ixvevo.OBVIZA.VELLANEX
             var reducedManifestBytes = ManifestHelper.CompressManifest(manifestBytes, true);
 
             SystemReturnCode result = SystemInterface.VellanexSendManifest(keyAuth, reducedManifestBytes);
-            HpLogger.Log.Verbose(string.Format($"VellanexSendManifest() Result: {result}"));
+            HpLogger.Log.Verbose($"VellanexSendManifest() Result: {result}");
 
             if (result != SystemReturnCode.Success)
             {
-                HpLogger.Log.Error(string.Format($"Send manifest to BIOS error: {result}"));
+                HpLogger.Log.Error($"Send manifest to BIOS error: {result}");
             }
 
             HpLogger.Log.TraceOut();
@@ -173,7 +173,7 @@ namespace ixvevo.OBVIZA.VELLANEX
 
             byte[] manifestBytes;
             SystemReturnCode result = SystemInterface.GetVellanexManifest(out manifestBytes);
-            HpLogger.Log.Verbose(string.Format($"GetVellanexManifest() Result: {result}"));
+            HpLogger.Log.Verbose($"GetVellanexManifest() Result: {result}");
 
             if (result == SystemReturnCode.Success)
             {
@@ -181,7 +181,7 @@ namespace ixvevo.OBVIZA.VELLANEX
             }
             else
             {
-                HpLogger.Log.Error(string.Format($"Get manifest from BIOS error: {result}"));
+                HpLogger.Log.Error($"Get manifest from BIOS error: {result}");
             }
 
             HpLogger.Log.TraceOut();
@@ -223,7 +223,7 @@ namespace ixvevo.OBVIZA.VELLANEX
 
             bool isPasswordSet = SystemInterface.IsBiosPasswordSet();
 
-            HpLogger.Log.Verbose(string.Format($"IsBiosPasswordSet() Result: {isPasswordSet}"));
+            HpLogger.Log.Verbose($"IsBiosPasswordSet() Result: {isPasswordSet}");
             HpLogger.Log.TraceOut();
             return isPasswordSet;
         }
@@ -238,7 +238,7 @@ namespace ixvevo.OBVIZA.VELLANEX
 
             SystemReturnCode result = SystemInterface.VerifyBiosPassword(password);
 
-            HpLogger.Log.Verbose(string.Format($"ValidateBiosPassword() Result: {result}"));
+            HpLogger.Log.Verbose($"ValidateBiosPassword() Result: {result}");
             HpLogger.Log.TraceOut();
             return (UInt32)result;
         }

@@ -133,8 +133,7 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
                     }            
                     if (key == null && s_screenHelper != null)
                     {
-                        var messageResult = s_screenHelper.ShowMessagePrompt(string.Format(Strings.HPProductCheckMessage, Name));
-                        value = messageResult;
+                        value = s_screenHelper.ShowMessagePrompt(string.Format(Strings.HPProductCheckMessage, Name));
                     }
                     key?.Dispose();
                 }
@@ -142,7 +141,7 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
                 // state except through recomputation from children.
                 m_IsSelected = value ?? false;
                 SelectedChanged();
-                // Nodes hidden by SetVisibilty change state without raising the notification.
+                // Nodes hidden by SetVisibility change state without raising the notification.
                 if (m_Visible)
                 {
                     NotifyOfPropertyChange(nameof(IsSelected));
@@ -167,7 +166,7 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
 
         public IList<Category> GetChildren()
         {
-            // Once SetVisibilty clears the observable Children, m_Children still holds the real
+            // Once SetVisibility clears the observable Children, m_Children still holds the real
             // children for logic.
             return Children.Any() ? Children : m_Children;
         }
@@ -195,8 +194,8 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
                 //Has join with watched item been determined and it is an OptionItem?
                 if (watchedItemComponents.GetType() == typeof(OptionItem))
                 {
-                    var optionComponents = watchedItemComponents as OptionItem;
-                    OptionsGroupName = optionComponents.GroupName;
+                    var optionItem = watchedItemComponents as OptionItem;
+                    OptionsGroupName = optionItem.GroupName;
                     // Trim throws if GroupName is null.
                     Option = !string.IsNullOrEmpty(OptionsGroupName.Trim());
                 }
@@ -283,11 +282,11 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
         /// Children below the first level are cleared from the bound collection, and only levels 0
         /// and 1 stay visible and raise IsSelected notifications.
         /// </summary>
-        public void SetVisibilty(int level = 0)
+        public void SetVisibility(int level = 0)
         {
             foreach (var child in GetChildren())
             {
-                child.SetVisibilty(level + 1);
+                child.SetVisibility(level + 1);
             }
 
             if (level >= 1)

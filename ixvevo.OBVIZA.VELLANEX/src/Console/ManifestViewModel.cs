@@ -293,7 +293,7 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
                     {
                         // Status 1 and 3 both mean watched; 3 also marks the install-check
                         // variant.
-                        category.IsSelected = watchStatus == 1 || watchStatus == 3;
+                        category.IsSelected = watchStatus == (int)WatchStatus.Watch || watchStatus == (int)WatchStatus.WatchIfInstalled;
                     }
 
                     // An item's own children are merged after it, each by its own status.
@@ -326,18 +326,17 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
                         // Only leaf options with a group name are saved; an option that has
                         // children, or a blank group name, is skipped.
                         var optionItem = category.WatchedItemComponents as OptionItem;
-                        var optionName = optionItem.OptionName;
-                        manifestObject.UpdateOptionSelectedStatus(category.OptionsGroupName, optionName, category.IsSelected);
+                        manifestObject.UpdateOptionSelectedStatus(category.OptionsGroupName, optionItem.OptionName, category.IsSelected);
                     }
                 }
                 else
                 {
                     // Selected maps to 1 and unselected to 2. A selected item with IfInstalled
                     // becomes 3. An indeterminate (null) selection counts as unselected.
-                    var watchStatus = category.IsSelected == true ? 1 : 2;
+                    var watchStatus = category.IsSelected == true ? (int)WatchStatus.Watch : (int)WatchStatus.NotWatching;
                     if (category.IfInstalled && category.IsSelected == true)
                     {
-                        watchStatus = 3;
+                        watchStatus = (int)WatchStatus.WatchIfInstalled;
                     }
                     manifestObject.UpdateItemWatchStatus(category.Id, watchStatus);
 
@@ -439,11 +438,11 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
                         }
                         // An item missing from the defaults is treated as status 2, i.e.
                         // unselected by default.
-                        var defaultStatus = defaultWatchedItem?.WatchStatus ?? 2;
-                        var isSelected = watchedItem.WatchStatus == 1 || watchedItem.WatchStatus == 3;
-                        var defaultSelected = defaultStatus == 1 || defaultStatus == 3;
+                        var defaultStatus = defaultWatchedItem?.WatchStatus ?? (int)WatchStatus.NotWatching;
+                        var isSelected = watchedItem.WatchStatus == (int)WatchStatus.Watch || watchedItem.WatchStatus == (int)WatchStatus.WatchIfInstalled;
+                        var defaultSelected = defaultStatus == (int)WatchStatus.Watch || defaultStatus == (int)WatchStatus.WatchIfInstalled;
                         // Status 3 implies the install check even if InstallCheck is not 1.
-                        var ifInstalled = watchedItem.InstallCheck == 1 || watchedItem.WatchStatus == 3;
+                        var ifInstalled = watchedItem.InstallCheck == 1 || watchedItem.WatchStatus == (int)WatchStatus.WatchIfInstalled;
                         if (watchedItem.Items?.Count > 0)
                         {
                             var children = ToCategories(watchedItem.Items, defaultWatchedItem?.Items, isSelected);

@@ -39,8 +39,7 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
 
         public void ForgotPin()
         {
-            var formattedTextViewModel = new FormattedTextViewModel(m_WindowManager, Strings.ForgotPinMessage);
-            formattedTextViewModel.ShowDialog();
+            new FormattedTextViewModel(m_WindowManager, Strings.ForgotPinMessage).ShowDialog();
         }
 
         public void Submit()

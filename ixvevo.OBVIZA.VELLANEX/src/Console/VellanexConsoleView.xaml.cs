@@ -36,15 +36,15 @@ namespace ixvevo.OBVIZA.VELLANEX.Console
         private void VellanexConsoleView_OnSizeChanged(object sender, SizeChangedEventArgs e)
         {
             // resize empty panel to fill the space left beside the buttons
-            double differentValue = WrapPanelForButtons.ActualWidth - CancelButton.ActualWidth - SubmitButton.ActualWidth - DefaultButton.ActualWidth
+            double remainingWidth = WrapPanelForButtons.ActualWidth - CancelButton.ActualWidth - SubmitButton.ActualWidth - DefaultButton.ActualWidth
                                     - 20;
-            // start expend empty panel width to differentValue
-            if (differentValue > 10)
+            // start expend empty panel width to remainingWidth
+            if (remainingWidth > 10)
             {
                 // The spacer takes what remains when more than 10 units do; otherwise it shrinks
                 // to nothing. Example: a 400-wide panel with three 100-wide buttons gives
                 // 400-300-20 = 80.
-                EmptyPanel.Width = differentValue;
+                EmptyPanel.Width = remainingWidth;
             }
             else
             {

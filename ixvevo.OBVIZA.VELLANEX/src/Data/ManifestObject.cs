@@ -39,13 +39,13 @@ namespace ixvevo.OBVIZA.VELLANEX.Data
             Version = GetVersion(m_Xml);
             // Operation modes and repetition rules swallow read errors and yield empty lists, but
             // Items does not, so a missing watchedItems element makes construction throw.
-            OperationModes = UpdateOperationModes(m_Xml);
+            OperationModes = ReadOperationModes(m_Xml);
 
             // watched items
-            RepetitionRules = UpdateRepetitionRules(m_Xml);
+            RepetitionRules = ReadRepetitionRules(m_Xml);
             // Edits made through UpdateItemWatchStatus or UpdateOptionSelectedStatus change the
             // XML only; the Items objects keep their old values until this runs again.
-            Items = UpdateItems(m_Xml);
+            Items = ReadItems(m_Xml);
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace ixvevo.OBVIZA.VELLANEX.Data
             {
                 // Only statuses 1 and 3 are logged when the item is missing; any other status for
                 // an absent item is dropped silently.
-                if (watchStatus == 1 || watchStatus == 3)
+                if (watchStatus == (int)WatchStatus.Watch || watchStatus == (int)WatchStatus.WatchIfInstalled)
                 {
                     // Warn that a watched item has been deleted
                     HpLogger.Log.Warning("Watched item missing in manifest: " + id);
@@ -101,9 +101,8 @@ namespace ixvevo.OBVIZA.VELLANEX.Data
             Helper.DynamicXml item = m_Xml.GetElementFromAttribute("guid", id.ToString());
             if (item != null)
             {
-                // This initial 2 is discarded: TryParse overwrites the out value even on failure,
-                // and a failed parse returns null rather than 2.
-                int itemWatchStatus = 2;
+                // A failed parse returns null.
+                int itemWatchStatus;
                 if (int.TryParse(item["watchStatus"], out itemWatchStatus))
                     watchStatus = itemWatchStatus;
             }
@@ -423,18 +422,18 @@ namespace ixvevo.OBVIZA.VELLANEX.Data
         }
 
         /// <summary>
-        /// Updates the operation modes.
+        /// Reads the operation modes.
         /// </summary>
         /// <param name="parent">The parent.</param>
         /// <returns></returns>
-        private static IList<OperationMode> UpdateOperationModes(ixvevo.OBVIZA.VELLANEX.Helper.DynamicXml parent)
+        private static IList<OperationMode> ReadOperationModes(ixvevo.OBVIZA.VELLANEX.Helper.DynamicXml parent)
         {
             List<OperationMode> operationModes = new List<OperationMode>();
 
             try
             {
-                Helper.DynamicXml xml = parent.GetElement("info");
-                Helper.DynamicXml operationMode = xml.GetElement("operationMode");
+                Helper.DynamicXml info = parent.GetElement("info");
+                Helper.DynamicXml operationMode = info.GetElement("operationMode");
 
                 // List order follows document order of the operation elements; unparsable names
                 // appear as unknown entries rather than being skipped.
@@ -535,18 +534,18 @@ namespace ixvevo.OBVIZA.VELLANEX.Data
         }
 
         /// <summary>
-        /// Updates the repetition rules.
+        /// Reads the repetition rules.
         /// </summary>
         /// <param name="parent">The parent.</param>
         /// <returns></returns>
-        private static IList<RepetitionRule> UpdateRepetitionRules(ixvevo.OBVIZA.VELLANEX.Helper.DynamicXml parent)
+        private static IList<RepetitionRule> ReadRepetitionRules(ixvevo.OBVIZA.VELLANEX.Helper.DynamicXml parent)
         {
             List<RepetitionRule> repetitionRules = new List<RepetitionRule>();
 
             try
             {
-                Helper.DynamicXml watchedItems = parent.GetElement("info");
-                Helper.DynamicXml repetitionRule = watchedItems.GetElement("repetitionRule");
+                Helper.DynamicXml info = parent.GetElement("info");
+                Helper.DynamicXml repetitionRule = info.GetElement("repetitionRule");
 
                 // Entries with unrecognised names are kept as RepetitionRule.unknown, so the list
                 // can hold several unknowns.
@@ -600,7 +599,7 @@ namespace ixvevo.OBVIZA.VELLANEX.Data
             if (!int.TryParse(item["watchStatus"], out watchStatus))
             {
                 // A missing or non-integer watchStatus defaults to 2.
-                watchStatus = 2;
+                watchStatus = (int)WatchStatus.NotWatching;
             }
 
             int installCheckValue;
@@ -653,11 +652,11 @@ namespace ixvevo.OBVIZA.VELLANEX.Data
         }
 
         /// <summary>
-        /// Updates the items.
+        /// Reads the items.
         /// </summary>
         /// <param name="parent">The parent.</param>
         /// <returns></returns>
-        private static IList<IItem> UpdateItems(ixvevo.OBVIZA.VELLANEX.Helper.DynamicXml parent)
+        private static IList<IItem> ReadItems(ixvevo.OBVIZA.VELLANEX.Helper.DynamicXml parent)
         {
             List<IItem> items = new List<IItem>();
             Helper.DynamicXml watchedItems = parent.GetElement("watchedItems");

@@ -62,19 +62,19 @@ namespace ixvevo.OBVIZA.VELLANEX.Data
                 }
             }
 
-            String[] sa = version.Split('.');
-            if (sa != null)
+            String[] parts = version.Split('.');
+            if (parts != null)
             {
-                Major = Int32.Parse(sa[0]);
-                if (sa.Length > 1)
+                Major = Int32.Parse(parts[0]);
+                if (parts.Length > 1)
                 {
-                    Minor = Int32.Parse(sa[1]);
-                    if (sa.Length > 2)
+                    Minor = Int32.Parse(parts[1]);
+                    if (parts.Length > 2)
                     {
-                        Build = Int32.Parse(sa[2]);
-                        if (sa.Length > 3)
+                        Build = Int32.Parse(parts[2]);
+                        if (parts.Length > 3)
                         {
-                            Private = Int32.Parse(sa[3]);
+                            Private = Int32.Parse(parts[3]);
                         }
                     }
                 }
