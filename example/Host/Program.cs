@@ -59,10 +59,10 @@ namespace Host
         private static void RunConsole(ILifetimeScope scope, List<Meta<IExtension>> extensions)
         {
             var targets = new List<string>();
-            foreach (var extension in extensions.OrderBy(e => Get(e, ExtensionMetadata.Order)))
+            foreach (var extension in extensions.OrderBy(e => GetMetadata(e, ExtensionMetadata.Order)))
             {
                 string title = null;
-                var target = Get(extension, ExtensionMetadata.NavigationTarget) as string;
+                var target = GetMetadata(extension, ExtensionMetadata.NavigationTarget) as string;
                 var tile = extension.Value as HomeTileViewModel;
                 var menu = extension.Value as SideMenuSubItemViewModel;
                 var header = extension.Value as SideMenuHeaderItemViewModel;
@@ -84,7 +84,7 @@ namespace Host
                     continue;
                 }
 
-                System.Console.WriteLine($"{extension.Value.GetType().Name,-28} title={title} target={target} order={Get(extension, ExtensionMetadata.Order)}");
+                System.Console.WriteLine($"{extension.Value.GetType().Name,-28} title={title} target={target} order={GetMetadata(extension, ExtensionMetadata.Order)}");
                 if (!targets.Contains(target))
                 {
                     targets.Add(target);
@@ -95,7 +95,7 @@ namespace Host
             {
                 object page = scope.IsRegisteredWithName<INavigationExtension>(target)
                     ? (object)scope.ResolveNamed<INavigationExtension>(target)
-                    : extensions.FirstOrDefault(e => (string)Get(e, ExtensionMetadata.Id) == target)?.Value;
+                    : extensions.FirstOrDefault(e => (string)GetMetadata(e, ExtensionMetadata.Id) == target)?.Value;
                 System.Console.WriteLine();
                 System.Console.WriteLine($"== {target}: {page?.GetType().FullName ?? "not found"}");
                 (page as IActivate)?.Activate();
@@ -105,15 +105,15 @@ namespace Host
 
         private static void RunWizard(List<Meta<IExtension>> extensions, string[] input)
         {
-            foreach (var extension in extensions.Where(e => (string)Get(e, ExtensionMetadata.ParentId) == WizardId)
-                                                .OrderBy(e => Get(e, ExtensionMetadata.Order)))
+            foreach (var extension in extensions.Where(e => (string)GetMetadata(e, ExtensionMetadata.ParentId) == WizardId)
+                                                .OrderBy(e => GetMetadata(e, ExtensionMetadata.Order)))
             {
                 var page = extension.Value;
-                System.Console.WriteLine($"== {page.GetType().FullName} (order {Get(extension, ExtensionMetadata.Order)})");
+                System.Console.WriteLine($"== {page.GetType().FullName} (order {GetMetadata(extension, ExtensionMetadata.Order)})");
                 (page as IActivate)?.Activate();
                 if (input.Length > 0)
                 {
-                    Type(page, input);
+                    TypeInput(page, input);
                 }
 
                 Print(page, "  ");
@@ -125,7 +125,7 @@ namespace Host
         /// Does what the user does on a page: ticks the enable box and types the PIN (twice) and
         /// the BIOS password into the page's password boxes.
         /// </summary>
-        private static void Type(object page, string[] input)
+        private static void TypeInput(object page, string[] input)
         {
             foreach (var property in page.GetType().GetProperties().Where(p => p.CanWrite))
             {
@@ -183,7 +183,7 @@ namespace Host
             }
         }
 
-        private static object Get(Meta<IExtension> extension, string key)
+        private static object GetMetadata(Meta<IExtension> extension, string key)
         {
             object value;
             return extension.Metadata.TryGetValue(key, out value) ? value : null;

@@ -15,7 +15,7 @@ namespace System.Management
     {
         private const string BiosNamespace = @"root\HP\InstrumentedBIOS";
         private const string BiosSettingClass = "HP_BIOSSetting";
-        private static readonly Regex s_Query = new Regex(@"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(\w+)\s+LIKE\s+'(.*)')?\s*$", RegexOptions.IgnoreCase);
+        private static readonly Regex s_QueryPattern = new Regex(@"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(\w+)\s+LIKE\s+'(.*)')?\s*$", RegexOptions.IgnoreCase);
         private readonly string m_Scope;
         private readonly string m_Query;
 
@@ -39,7 +39,7 @@ namespace System.Management
         /// </summary>
         public ManagementObjectCollection Get()
         {
-            var match = s_Query.Match(m_Query);
+            var match = s_QueryPattern.Match(m_Query);
             if (!match.Success)
             {
                 throw new ArgumentException("Unsupported query: " + m_Query);

@@ -57,7 +57,7 @@ namespace Security.Tests.Cpr
         public void ActivateProvisionsP21AndDeactivateNeedsTheRightPin()
         {
             var log = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ixvevo", "Logs", "HpCprCsmPlugin.log");
-            var logged = File.Exists(log) ? new FileInfo(log).Length : 0;
+            var logLengthBefore = File.Exists(log) ? new FileInfo(log).Length : 0;
             var console = Console();
             console.IncludeDrivers = false;
             console.SecureErase = true;
@@ -87,7 +87,7 @@ namespace Security.Tests.Cpr
             Assert.True(console.IncludeDrivers);
             Assert.False(console.SecureErase);
             var written = File.ReadAllBytes(log);
-            Assert.Contains("Deactivate CPR: Success", Encoding.UTF8.GetString(written.Skip(logged <= written.Length ? (int)logged : 0).ToArray()));
+            Assert.Contains("Deactivate CPR: Success", Encoding.UTF8.GetString(written.Skip(logLengthBefore <= written.Length ? (int)logLengthBefore : 0).ToArray()));
         }
 
         [Theory]

@@ -17,7 +17,7 @@ namespace Security.Tests.Shared
     /// </summary>
     public class SystemInterfaceTests : TestEnvironment, IDisposable
     {
-        private static readonly byte[] m_KeyAuth = KeyAuth("1234");
+        private static readonly byte[] s_KeyAuth = KeyAuth("1234");
 
         public void Dispose()
         {
@@ -42,8 +42,8 @@ namespace Security.Tests.Shared
         {
             SystemInterface.EmulationEnabled = true;
             WmiBiosEmulatorSettings.BiosPassword = "secret";
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.ProvisionKekCertificate(m_KeyAuth, "secret"));
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.UpdateSignKey(m_KeyAuth));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.ProvisionKekCertificate(s_KeyAuth, "secret"));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.UpdateSignKey(s_KeyAuth));
         }
 
         [Fact]
@@ -54,26 +54,26 @@ namespace Security.Tests.Shared
             Assert.Equal(SystemReturnCode.Success, SystemInterface.GetP21State(out p21));
             Assert.Equal(P21ProvisionState.NotProvisioned, p21.ProvisionState);
             WmiBiosEmulatorSettings.BiosPassword = "secret";
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.ProvisionKekCertificate(m_KeyAuth, "secret"));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.ProvisionKekCertificate(s_KeyAuth, "secret"));
             SystemInterface.GetP21State(out p21);
             Assert.Equal(P21ProvisionState.ProvisioningInProgress, p21.ProvisionState);
             Assert.Equal(SystemReturnCode.BiosP21NotProvisioned,
-                SystemInterface.ConfigureCpr(m_KeyAuth, BiosConfigurationFlags.EnableCpr, RecoveryEnvironmentConfigurationFlags.IncludeDrDvd));
+                SystemInterface.ConfigureCpr(s_KeyAuth, BiosConfigurationFlags.EnableCpr, RecoveryEnvironmentConfigurationFlags.IncludeDrDvd));
 
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.UpdateSignKey(m_KeyAuth));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.UpdateSignKey(s_KeyAuth));
             SystemInterface.GetP21State(out p21);
             Assert.Equal(P21ProvisionState.Provisioned, p21.ProvisionState);
             Assert.Equal(ManagementState.LocallyManaged, SystemInterface.IsRemotelyManaged(p21));
-            Assert.Equal(SystemReturnCode.BiosP21AlreadyProvisioned, SystemInterface.ProvisionKekCertificate(m_KeyAuth, "secret"));
+            Assert.Equal(SystemReturnCode.BiosP21AlreadyProvisioned, SystemInterface.ProvisionKekCertificate(s_KeyAuth, "secret"));
 
             var flags = BiosConfigurationFlags.EnableCpr | BiosConfigurationFlags.EnableBiosSecureErase;
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.ConfigureCpr(m_KeyAuth, flags, RecoveryEnvironmentConfigurationFlags.IncludeDrDvd));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.ConfigureCpr(s_KeyAuth, flags, RecoveryEnvironmentConfigurationFlags.IncludeDrDvd));
             bool activated;
             Assert.Equal(SystemReturnCode.Success, SystemInterface.GetCprActivated(out activated));
             Assert.True(activated);
 
             Assert.Equal(SystemReturnCode.Success,
-                SystemInterface.ProvisionCprOsImage(m_KeyAuth, 7, new byte[256], "user", "pass", "https://images.example/os.wim"));
+                SystemInterface.ProvisionCprOsImage(s_KeyAuth, 7, new byte[256], "user", "pass", "https://images.example/os.wim"));
             BiosCprState cpr;
             SystemInterface.GetBiosCprState(out cpr);
             Assert.Equal(flags, cpr.BiosConfigFlags);
@@ -85,7 +85,7 @@ namespace Security.Tests.Shared
             Assert.Equal(SystemReturnCode.Success, SystemInterface.GetCprCustomOsSettings(out url, out username, out version));
             Assert.Equal(new object[] { "https://images.example/os.wim", "user", (ushort)7 }, new object[] { url, username, version });
 
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.DeprovisionCpr(m_KeyAuth, CprProvisioningFlags.RestoreImageIsProvisioned));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.DeprovisionCpr(s_KeyAuth, CprProvisioningFlags.RestoreImageIsProvisioned));
             SystemInterface.GetBiosCprState(out cpr);
             Assert.Equal(CprProvisioningFlags.None, cpr.Flags);
             Assert.Equal(string.Empty, cpr.CustomImageUrl);
@@ -105,23 +105,23 @@ namespace Security.Tests.Shared
             Assert.Equal(VellanexActivationState.Deactivated, state.ActivationState);
             Assert.False(SystemInterface.VellanexProvisionDefaultsChanged);
 
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.VellanexProvision(m_KeyAuth));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.VellanexProvision(s_KeyAuth));
             SystemInterface.GetBiosVellanexState(out state);
             Assert.Equal(VellanexActivationState.ActivatedButNoManifest, state.ActivationState);
             Assert.Equal(BiosVellanexState.DefaultHeartbeatTimeout, state.VellanexHeartbeatTimeout);
 
             // Larger than one SendManifestData part and one GetManifest part.
             var manifest = Enumerable.Range(0, 5000).Select(i => (byte)(i % 251)).ToArray();
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.VellanexSendManifest(m_KeyAuth, manifest));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.VellanexSendManifest(s_KeyAuth, manifest));
             SystemInterface.GetBiosVellanexState(out state);
             Assert.Equal(VellanexActivationState.Activated, state.ActivationState);
             Assert.Equal(5000u, state.ManifestSize);
             byte[] stored;
             Assert.Equal(SystemReturnCode.Success, SystemInterface.GetVellanexManifest(out stored));
             Assert.Equal(manifest, stored);
-            Assert.Equal(SystemReturnCode.BiosSameManifestAlreadyInEC, SystemInterface.VellanexSendManifest(m_KeyAuth, manifest));
+            Assert.Equal(SystemReturnCode.BiosSameManifestAlreadyInEC, SystemInterface.VellanexSendManifest(s_KeyAuth, manifest));
 
-            Assert.Equal(SystemReturnCode.Success, SystemInterface.DeactivateVellanex(m_KeyAuth));
+            Assert.Equal(SystemReturnCode.Success, SystemInterface.DeactivateVellanex(s_KeyAuth));
             SystemInterface.GetBiosVellanexState(out state);
             Assert.Equal(VellanexActivationState.Deactivated, state.ActivationState);
             Assert.Equal(SystemReturnCode.BiosVellanexNotActivated, SystemInterface.GetVellanexManifest(out stored));
@@ -146,7 +146,7 @@ namespace Security.Tests.Shared
             WmiBiosEmulatorSettings.BiosPassword = "secret";
             Assert.True(SystemInterface.IsBiosPasswordSet());
 
-            Assert.Equal(SystemReturnCode.BiosAuthenticationFailed, SystemInterface.ProvisionKekCertificate(m_KeyAuth, "wrong"));
+            Assert.Equal(SystemReturnCode.BiosAuthenticationFailed, SystemInterface.ProvisionKekCertificate(s_KeyAuth, "wrong"));
             Assert.Equal(2u, SystemInterface.BiosPasswordTriesLeft);
             Assert.Equal(SystemReturnCode.BiosAuthenticationFailed, SystemInterface.VerifyBiosPassword("wrong"));
             Assert.Equal(SystemReturnCode.BiosAuthenticationFailed, SystemInterface.VerifyBiosPassword("wrong"));
@@ -162,7 +162,7 @@ namespace Security.Tests.Shared
         public void MockBiosGetsSignedCommandAndErrorCodesAreMapped()
         {
             var tpm = new TpmEmulator();
-            tpm.GenerateP21Keys(m_KeyAuth);
+            tpm.GenerateP21Keys(s_KeyAuth);
             var cprState = new byte[1024];
             cprState[4] = 4;
             var mock = new MockBiosWmiInterface { DataOutOutput = cprState };
@@ -170,7 +170,7 @@ namespace Security.Tests.Shared
             SystemInterface.BiosWmiInterface = mock;
 
             Assert.Equal(SystemReturnCode.Success,
-                SystemInterface.ConfigureCpr(m_KeyAuth, BiosConfigurationFlags.EnableCpr, RecoveryEnvironmentConfigurationFlags.IncludeDrDvd));
+                SystemInterface.ConfigureCpr(s_KeyAuth, BiosConfigurationFlags.EnableCpr, RecoveryEnvironmentConfigurationFlags.IncludeDrDvd));
             var command = new ConfigureCprCommand
             {
                 OsRecoveryCounter = 5,
@@ -178,7 +178,7 @@ namespace Security.Tests.Shared
                 RecoveryEnvironmentConfig = RecoveryEnvironmentConfigurationFlags.IncludeDrDvd
             }.GetBytes();
             byte[] signature;
-            tpm.SignWithP21SignKey(m_KeyAuth, command, out signature);
+            tpm.SignWithP21SignKey(s_KeyAuth, command, out signature);
             Assert.Equal(BiosCommands.P21, mock.CmdInput);
             Assert.Equal((uint)CprCommandType.ConfigureCpr, mock.CmdTypeInput);
             Assert.Equal(268u, mock.SizeInInput);
@@ -202,7 +202,7 @@ namespace Security.Tests.Shared
             Assert.Equal(P21ProvisionState.NotSupported, p21.ProvisionState);
             Assert.NotEqual(SystemReturnCode.Success, SystemInterface.GetBiosVellanexState(out vellanex));
             Assert.Equal(VellanexActivationState.NotSupported, vellanex.ActivationState);
-            Assert.NotEqual(SystemReturnCode.Success, SystemInterface.ProvisionKekCertificate(m_KeyAuth, "secret"));
+            Assert.NotEqual(SystemReturnCode.Success, SystemInterface.ProvisionKekCertificate(s_KeyAuth, "secret"));
             Assert.NotEqual(SystemReturnCode.Success, SystemInterface.VerifyBiosPassword("secret"));
             Assert.False(SystemInterface.IsBiosPasswordSet());
             Assert.Equal(0u, SystemInterface.BiosPasswordTriesLeft);

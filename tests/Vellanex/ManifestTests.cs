@@ -17,13 +17,13 @@ namespace Security.Tests.Vellanex
         private static readonly Guid A = new Guid("00000000-0000-0000-0000-00000000000a");
         private static readonly Guid B = new Guid("00000000-0000-0000-0000-00000000000b");
 
-        private static string Manifest(string a, string b, string mode, string version = "2.0.0.0")
+        private static string Manifest(string watchStatusA, string watchStatusB, string mode, string version = "2.0.0.0")
         {
             return $@"<manifest ver=""{version}""><info enableQuarantine=""true""><update updateFrequencyInHours=""12"" />
                 <operationMode selected=""{mode}"" /><repetitionRule selected=""{mode}"" /></info>
                 <watchedItems><group name=""G"" groupId=""g"">
-                  <watchedItem guid=""{A}"" description=""A"" watchStatus=""{a}"" />
-                  <watchedItem guid=""{B}"" description=""B"" watchStatus=""{b}"" installCheck=""1"" />
+                  <watchedItem guid=""{A}"" description=""A"" watchStatus=""{watchStatusA}"" />
+                  <watchedItem guid=""{B}"" description=""B"" watchStatus=""{watchStatusB}"" installCheck=""1"" />
                   <watchedItem guid=""00000000-0000-0000-0000-00000000000c"" description=""C"" watchStatus=""1"">
                     <optionGroup><option guid=""00000000-0000-0000-0000-000000000001"" groupName=""One"" optionName=""On"" selected=""1"" /></optionGroup>
                     <optionGroup><option guid=""00000000-0000-0000-0000-000000000002"" groupName=""Two"" optionName=""On"" selected=""1"" /></optionGroup>
@@ -52,10 +52,10 @@ namespace Security.Tests.Vellanex
             var options = ((WatchedItem)((Group)saved.Items.Single()).Items[2]).Items.Cast<OptionItem>();
             Assert.Equal(new[] { 0, 1 }, options.Select(o => o.Selected));
 
-            var group = new ManifestViewModel(Read(Manifest("1", "1", "high")), Read(Manifest("2", "1", "low")), null);
-            Item(group, "G").ResetToDefault();
-            Assert.False(Item(group, "A").IsSelected);
-            Assert.True(Item(group, "B").IsSelected);
+            var groupManifest = new ManifestViewModel(Read(Manifest("1", "1", "high")), Read(Manifest("2", "1", "low")), null);
+            Item(groupManifest, "G").ResetToDefault();
+            Assert.False(Item(groupManifest, "A").IsSelected);
+            Assert.True(Item(groupManifest, "B").IsSelected);
         }
 
         [Fact]
